@@ -1,0 +1,13 @@
+namespace Calabash.DanmuMessage.Messages
+{
+    /// <summary>
+    /// Lifecycle states of one sent chat message.
+    /// </summary>
+    enum DanmuSendResult
+    {
+        Send,
+        Successed,
+        Failed,
+        Discarded
+    }
+}

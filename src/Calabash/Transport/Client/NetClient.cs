@@ -1,0 +1,5 @@
+using Calabash.Protocol;
+
+namespace Calabash.Transport.Client
+{
+}

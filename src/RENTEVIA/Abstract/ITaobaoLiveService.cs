@@ -1,0 +1,7 @@
+namespace RENTEVIA.Abstract
+{
+    public interface ITaobaoLiveService
+    {
+        IRequestHandler GetWebHandler();
+    }
+}

@@ -1,0 +1,7 @@
+namespace RENTEVIA.Abstract
+{
+    public interface IToolBoxCommandService
+    {
+        void ExecuteCommand(string SourceId);
+    }
+}

@@ -1,0 +1,7 @@
+using System.Numerics;
+using System.Windows.Interop;
+using System.Windows;
+
+namespace RENTEVIA.UI.Controls
+{
+}

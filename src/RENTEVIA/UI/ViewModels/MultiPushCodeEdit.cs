@@ -1,0 +1,125 @@
+using Calabash.Common;
+using Calabash.UI;
+using Calabash.UI.Common;
+using RENTEVIA.Abstract;
+using RENTEVIA.Abstract.Messages;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Input;
+
+namespace RENTEVIA.UI.ViewModels
+{
+    [Inject(LifetimeType.InstancePerDependency, typeof(IViewModel), "vm.assistant.rentevia.multiPushCodeEdit")]
+    class MultiPushCodeEdit : ViewModel, IWindowViewModel
+    {
+        private Window window;
+        private bool isChanged;
+        private IMultiPushRoomProvider platformProvider;
+        private IMultiPushDispactcher multiPushDispactcher;
+        private MultiPushAudioCodeViewModel audio;
+        private MultiPushVedioCodeViewModel vedio;
+
+        /// <summary>
+        /// Editors are built only for the codec settings present in the provider config; a missing
+        /// one leaves its field null.
+        /// </summary>
+        public MultiPushCodeEdit(IMultiPushRoomProvider platformProvider, IMultiPushDispactcher multiPushDispactcher, IMessageBoxHelper messageBoxHelper)
+        {
+            this.platformProvider = platformProvider;
+            this.multiPushDispactcher = multiPushDispactcher;
+
+            this.OK = new CalabashCommand(OnOkHandler);
+
+            var _audio = this.platformProvider.Config.AudioCode;
+            var _vedio = this.platformProvider.Config.VedioCode;
+
+            if (_audio != null)
+            {
+                this.audio = new MultiPushAudioCodeViewModel(_audio.Code, _audio.Bitrate, _audio.CodeList);
+                this.audio.PropertyChanged += OnCodeEditPropertyChanged;
+            }
+
+            if(_vedio!=null)
+            {
+                this.vedio = new MultiPushVedioCodeViewModel(_vedio.Code, _vedio.Resolution, _vedio.Bitrate, _vedio.Min, _vedio.CodeList);
+                this.vedio.PropertyChanged += OnCodeEditPropertyChanged;
+            }
+        }
+
+        /// <summary>
+        /// Any property change on either editor marks the dialog dirty, even if the value is set
+        /// back to what it was.
+        /// </summary>
+        private void OnCodeEditPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+           isChanged = true;
+        }
+
+        private void OnOkHandler(object obj)
+        {
+            // The outer check lets in configs where only one of audio or video exists, yet the
+            // block below reads both and throws when one is null.
+            if(audio!=null||vedio!=null)
+            {
+                if (isChanged)
+                {
+                    // The provider is updated before the dispatcher gets the UpdateCodec command;
+                    // both use the same edited values.
+                    this.platformProvider.Update((IMultiPushAudioCode)this.audio);
+                    this.platformProvider.Update((IMultiPushVedioCode)this.vedio);
+                    MultiPushAudioCode a = new MultiPushAudioCode()
+                    {
+                        Code = this.audio.Code,
+                        Bitrate = this.audio.Bitrate,
+                        CodeList = this.audio.CodeList
+                    };
+
+                    MultiPushVedioCode message = new MultiPushVedioCode()
+                    {
+                        Code = this.vedio.Code,
+                        Bitrate = this.vedio.Bitrate,
+                        Resolution = this.vedio.Resolution,
+                        Min = this.vedio.Min,
+                        CodeList = this.vedio.CodeList
+
+                    };
+                    // The JSON message carries cmd "UpdateCodec" with acodec and vcodec objects;
+                    // keep these key names in sync with the receiver.
+                    var json = JsonConvert.SerializeObject(new Dictionary<string, object>
+                    {
+                        { "cmd", "UpdateCodec" },
+                        { "acodec", a },
+                        { "vcodec", message }
+                    });
+
+                    this.multiPushDispactcher.Send(json);
+
+                }
+
+            }
+
+            // The window closes whether or not anything was saved.
+            window?.Close();
+        }
+
+
+        [Obfuscation(Exclude = true)]
+        public ICommand OK { get; }
+
+        [Obfuscation(Exclude = true)]
+        public IMultiPushDeviceCode Audio => audio;
+
+        [Obfuscation(Exclude = true)]
+        public IMultiPushDeviceCode Vedio => vedio;
+
+        public Window OwnerWindow
+        {
+            set
+            {
+                this.window = value;
+            }
+        }
+    }
+}
