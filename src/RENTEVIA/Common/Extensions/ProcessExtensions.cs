@@ -45,7 +45,7 @@ namespace RENTEVIA.Common.Extensions
                     process.WaitForExit();
                     // Cancellation wins over the exit code, because a killed process has a nonzero
                     // code that would otherwise read as Error.
-                    var result = cancellationTokenSource.IsCancel()?ProcessState.Cancel : (process.ExitCode == 0 ? ProcessState.Success : ProcessState.Error);
+                    var result = cancellationTokenSource.IsCancel()?ProcessState.Cancel : (process.ExitCode == 0 ? ProcessState.Complete : ProcessState.Error);
                     tcs.TrySetResult(result);
                 }
                 catch (Exception)
@@ -145,4 +145,24 @@ namespace RENTEVIA.Common.Extensions
             return false;
         }
     }
+
+    #region ProcessExitCode
+
+    public enum OutputType
+    {
+        Info = 0,
+        Error = 1
+    }
+
+    public enum ProcessState
+    {
+        /// <summary>
+        /// Complete is zero, so an unset state reads as Complete.
+        /// </summary>
+        Complete = 0, //完成
+        Cancel = 1, //取消
+        Error = 2, //异常
+    }
+
+    #endregion
 }

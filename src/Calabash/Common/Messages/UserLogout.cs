@@ -1,0 +1,9 @@
+namespace Calabash.Common.Messages
+{
+    /// <summary>
+    /// Published when the user signs out.
+    /// </summary>
+    public class UserLogout
+    {
+    }
+}
