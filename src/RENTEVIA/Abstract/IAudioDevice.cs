@@ -13,4 +13,18 @@ namespace RENTEVIA.Abstract
 
         float Volume { get; set; }
     }
+
+    /// <summary>
+    /// The desktop audio device (OBS output channel 1).
+    /// </summary>
+    public interface IDesktopAudioDevice : IAudioDevice
+    {
+    }
+
+    /// <summary>
+    /// The microphone (OBS output channel 3).
+    /// </summary>
+    public interface IAuxAudioDevice : IAudioDevice
+    {
+    }
 }

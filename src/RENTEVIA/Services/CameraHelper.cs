@@ -54,6 +54,7 @@ namespace RENTEVIA.Services
         private void Initialize()
         {
             helper.WaitOBSInit();
+            if (!helper.Ready) return;
             obs_frontend_api.obs_frontend_add_event_callback(obs_frontend_event_callback, IntPtr.Zero);
             var scene = get_current_scene();
             var dshow = get_dshow_source(scene);
@@ -498,6 +499,34 @@ namespace RENTEVIA.Services
 
             obs_sceneitem_release(sceneitem);
             obsSignal.Disconnect();
+        }
+
+        public bool Actived => actived;
+
+        /// <summary>
+        /// Takes the camera source: hands it the name of the event it signals when its camera is
+        /// lost, reads whether its device is active and raises ActivedChanged.
+        /// </summary>
+        private void Attach(IntPtr dshow)
+        {
+            dshow_source = dshow;
+            var settings = new OBS.ObsData(obs_source_get_settings(dshow));
+            settings.SetString("actived_changed_event_name", actived_changed_event_name);
+            obs_source_update(dshow, settings.GetPointer());
+            settings.Dispose();
+            var private_settings = obs_source_get_private_settings(dshow);
+            actived = obs_data_has_default_value(private_settings, "device_actived") && obs_data_get_bool(private_settings, "device_actived");
+            obs_data_release(private_settings);
+            ActivedChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Ends the watch on the camera event, waking it first.
+        /// </summary>
+        public void Dispose()
+        {
+            stop = true;
+            Calabash.Util.Win32.Win32Helper.SetEvent(actived_changed_event_name);
         }
     }
 }

@@ -11,12 +11,14 @@ namespace RENTEVIA.Services
     /// 快手过滤器（用于快手: 获取响应内容）
     /// </summary>
     [Inject(LifetimeType.InstancePerDependency)]
-    class KuaishouCefResponseFilter : CefResponseFilter
+    class KuaishouCefResponseFilter : CefResponseFilter, Abstract.IRecordCefResponseFilter
     {
         /// <summary>
         /// 响应的Content
         /// </summary>
         private Stream responseStream;
+
+        public MemoryStream ResponseStream => responseStream as MemoryStream;
 
         /// <summary>
         /// 构造方法

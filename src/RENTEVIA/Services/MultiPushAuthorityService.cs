@@ -65,7 +65,7 @@ namespace RENTEVIA.Services
                 this.AuthorityChanged?.Invoke(this, authorityUpdate);
             }
 
-            if (authorityUpdate.Key == AuthorityKeys.TaobaoDemo)
+            if (authorityUpdate.Key == AuthorityKeys.TaobaoStreamCode)
             {
                 this.isTaobaoAuthority = authorityUpdate.Value;
                 this.AuthorityChanged?.Invoke(this, authorityUpdate);

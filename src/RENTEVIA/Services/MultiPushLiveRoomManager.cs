@@ -116,10 +116,7 @@ namespace RENTEVIA.Services
                     byte[] encoded = Encoding.UTF8.GetBytes(json);
                     lock (savelocker)
                     {
-                        // OpenOrCreate does not truncate; if the new JSON is shorter than the old
-                        // file, the old trailing bytes remain and later reads may fail to parse.
-                        FileMode filemode = File.Exists(filename) ? FileMode.OpenOrCreate : FileMode.Create;
-                        using (var stream = new FileStream(filename, filemode, FileAccess.Write))
+                        using (var stream = new FileStream(filename, FileMode.Create, FileAccess.Write))
                         {
                             stream.Write(encoded, 0, encoded.Length);
                             stream.Flush();

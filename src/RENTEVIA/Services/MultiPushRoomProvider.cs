@@ -185,10 +185,7 @@ namespace RENTEVIA.Services
 
                     lock (save_lock)
                     {
-                        // As with room files, OpenOrCreate keeps stale bytes past the end of a
-                        // shorter write.
-                        FileMode filemode = File.Exists(this.multipushconfigfile) ? FileMode.OpenOrCreate : FileMode.Create;
-                        using (var stream = new FileStream(this.multipushconfigfile, filemode, FileAccess.Write))
+                        using (var stream = new FileStream(this.multipushconfigfile, FileMode.Create, FileAccess.Write))
                         {
 
                             stream.Write(bytes, 0, bytes.Length);

@@ -5,8 +5,8 @@ using System.Runtime.InteropServices;
 namespace RENTEVIA.Services
 {
     /// <summary>
-    /// Singleton holder of delegates bound to native OBS functions. Fields stay null until assigned
-    /// elsewhere, so callers must check Ready or the delegate first.
+    /// Singleton holder of delegates bound to the OBS frontend's functions; callers check Ready
+    /// first.
     /// </summary>
     [Inject(LifetimeType.Singleton)]
     internal class OBSContext
@@ -47,6 +47,33 @@ namespace RENTEVIA.Services
 
         private readonly bool ready;
         internal bool Ready { get => ready; }
+
+        /// <summary>
+        /// How long the loader waits for the running OBS to report ready.
+        /// </summary>
+        internal static readonly TimeSpan ReadyTimeout = TimeSpan.FromSeconds(10);
+
+        /// <summary>
+        /// Takes the frontend's functions from the OBS running in this process (the stand-in in
+        /// stubs/OBS, started first if none runs). Ready only once OBS reports ready within
+        /// ReadyTimeout; otherwise the program goes on without OBS.
+        /// </summary>
+        public OBSContext()
+        {
+            OBS.frontend.start();
+            _obs_show = OBS.frontend.obs_show;
+            _obs_hide = OBS.frontend.obs_hide;
+            _obs_save_project = OBS.frontend.obs_save_project;
+            _rentevia_set_obs_init_handler = handler => OBS.frontend.rentevia_set_obs_init_handler(() => handler());
+            _obs_get_profile_config = OBS.frontend.obs_get_profile_config;
+            _obs_get_global_config = OBS.frontend.obs_get_global_config;
+            _obs_enum_profiles = callback => OBS.frontend.obs_enum_profiles((name, path) => callback(name, path));
+            _obs_add_profile = OBS.frontend.obs_add_profile;
+            _obs_change_profile = OBS.frontend.obs_change_profile;
+            _obs_delete_current_profile = OBS.frontend.obs_delete_current_profile;
+            _obs_ready = OBS.frontend.obs_ready;
+            ready = System.Threading.SpinWait.SpinUntil(() => _obs_ready(), ReadyTimeout);
+        }
 
         [return: MarshalAs(UnmanagedType.I1)]
         internal delegate bool _obs_ready_fn();

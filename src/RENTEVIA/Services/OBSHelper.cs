@@ -43,7 +43,7 @@ namespace RENTEVIA.Services
             this.bus = bus;
             this.obs = obs;
             // The init handler is registered only when the context is ready; otherwise OBSInit
-            // never runs and WaitOBSInit blocks forever.
+            // never runs and WaitOBSInit returns at once.
             handler = OBSInit;
             if (obs.Ready)
             {
@@ -51,6 +51,10 @@ namespace RENTEVIA.Services
                 // left null, no output events would arrive.
                 obs_frontend_event_callback = obs_frontend_event_handler;
                 obs._rentevia_set_obs_init_handler(handler);
+            }
+            else
+            {
+                init_completed.Set();
             }
         }
 
@@ -352,7 +356,7 @@ namespace RENTEVIA.Services
                 config_set_bool(global_config, "RENTEVIA", "HasDefaultProfile", true);
             }
 
-            var template_key = config_get_string(global_config, "RENTEVIA", "Video.Setting.Template.Name");
+            var template_key = config_get_string(obs._obs_get_profile_config(), "RENTEVIA", "Video.Setting.Template.Name");
             if (!string.IsNullOrEmpty(template_key))
             {
                 var template = videoSettingTemplates.Where(p => p.Key == template_key).FirstOrDefault();
@@ -447,7 +451,7 @@ namespace RENTEVIA.Services
 
             config_set_uint(profileConfig, "SimpleOutput", "VBitrate", videoSetting.VideoBitrate);
 
-            config_set_uint(profileConfig, "AdvOut", "FFVBitrate", 2500);
+            config_set_uint(profileConfig, "AdvOut", "FFVBitrate", videoSetting.VideoBitrate);
             config_save_safe(profileConfig, "tmp", null);
             obs_video_info ovi = new obs_video_info();
             obs_get_video_info(ref ovi);
@@ -475,16 +479,46 @@ namespace RENTEVIA.Services
         }
 
         /// <summary>
-        /// Blocks the caller until OBSInit has finished; if init never runs, this waits forever.
+        /// Blocks the caller until OBSInit has finished, or returns at once when OBS is not ready.
         /// </summary>
         public void WaitOBSInit()
         {
             init_completed.WaitOne();
         }
 
+        /// <summary>
+        /// The base name if no source has it, else the first free "base 2", "base 3", ...
+        /// </summary>
+        private string GetNewSourceName(string id, string baseName)
+        {
+            var name = baseName;
+            for (int i = 2; ; i++)
+            {
+                var source = obs_get_source_by_name(name);
+                if (source == IntPtr.Zero)
+                {
+                    return name;
+                }
+                obs_source_release(source);
+                name = $"{baseName} {i}";
+            }
+        }
+
         private sealed partial class CurrentSceneSearch
         {
             public IntPtr current_scene;
+
+            public bool enum_scene(IntPtr data, IntPtr scene)
+            {
+                var current = obs_frontend_api.obs_frontend_get_current_scene();
+                obs_source_release(current);
+                if (scene != current)
+                {
+                    return true;
+                }
+                current_scene = scene;
+                return false;
+            }
         }
     }
 }

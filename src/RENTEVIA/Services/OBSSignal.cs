@@ -3,6 +3,10 @@ using OBS;
 
 namespace RENTEVIA.Services
 {
+    /// <summary>
+    /// Holds one libobs signal connection and keeps the callback delegate referenced so native code
+    /// never calls a collected delegate.
+    /// </summary>
     class OBSSignal
     {
         nint handler = IntPtr.Zero;

@@ -4,8 +4,9 @@ namespace RENTEVIA.Services
 {
     #region obs-frontend-api
     /// <summary>
-    /// P/Invoke bindings for the OBS frontend API; each declaration must match its native signature
-    /// exactly.
+    /// The OBS frontend API; each declaration matches its native signature. The functions are
+    /// answered by the frontend of the OBS in this process (the stand-in in stubs/OBS), which
+    /// a DllImport cannot reach.
     /// </summary>
     internal static class obs_frontend_api
     {
@@ -98,23 +99,15 @@ namespace RENTEVIA.Services
         //// * @param  callback  Callback to add
         //// * @param  private_data  Private data to pass to the callback
         //// */
-        [DllImport(importLibrary,
-            CallingConvention = importCall,
-            CharSet = importCharSet)]
-        public static extern void obs_frontend_add_event_callback(
-            obs_frontend_event_cb callback, nint private_data);
+        public static void obs_frontend_add_event_callback(
+            obs_frontend_event_cb callback, nint private_data) =>
+            OBS.frontend.obs_frontend_add_event_callback((e, data) => callback((obs_frontend_event)e, data), private_data);
 
         /* get current scene. must be released via obs_source_release */
-        [DllImport(importLibrary,
-            CallingConvention = importCall,
-            CharSet = importCharSet)]
-        public static extern nint obs_frontend_get_current_scene();
+        public static nint obs_frontend_get_current_scene() => OBS.frontend.obs_frontend_get_current_scene();
 
         /* Get current transition. must be released via obs_source_release */
-        [DllImport(importLibrary,
-            CallingConvention = importCall,
-            CharSet = importCharSet)]
-        public static extern nint obs_frontend_get_current_transition();
+        public static nint obs_frontend_get_current_transition() => OBS.frontend.obs_frontend_get_current_transition();
 
         #endregion
 

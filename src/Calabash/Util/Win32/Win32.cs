@@ -32,8 +32,21 @@ namespace Calabash.Util.Win32
 
         private static bool HasKernel32 => RuntimeInformation.IsOSPlatform(OSPlatform.Windows);
 
+        private static readonly ConcurrentDictionary<string, IntPtr> served_libraries = new ConcurrentDictionary<string, IntPtr>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Marks <paramref name="fileName"/> as served by a managed stand-in in this process
+        /// (stubs/), so LoadLibrary answers it with <paramref name="handle"/>.
+        /// </summary>
+        public static void ServeLibrary(string fileName, IntPtr handle)
+        {
+            served_libraries[fileName] = handle;
+        }
+
         public static IntPtr LoadLibrary(string fileName)
         {
+            if (served_libraries.TryGetValue(fileName, out var handle))
+                return handle;
             return HasKernel32 ? NativeLoadLibrary(fileName) : IntPtr.Zero;
         }
 

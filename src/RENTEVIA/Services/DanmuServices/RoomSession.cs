@@ -135,6 +135,7 @@ namespace RENTEVIA.Services.DanmuServices
         private void Win_Closed(object sender, EventArgs e)
         {
             RoomConnected = false;
+            DanmuWindow = null;
         }
     }
 }

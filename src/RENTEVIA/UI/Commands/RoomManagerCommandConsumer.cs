@@ -1,6 +1,7 @@
 using Calabash.Common;
 using Calabash.UI.Common;
 using RENTEVIA.Abstract;
+using RENTEVIA.Abstract.Messages;
 using RENTEVIA.UI.ViewModels;
 using LiveTool.Common;
 using LiveTool.Interface;
@@ -110,12 +111,12 @@ namespace RENTEVIA.UI.Commands
                 return checkRoom;
             }
             
-            // Only the first authorised platform is checked, with Douyin taking priority over
-            // Taobao; with neither, no per-platform check runs.
+            // Only the first unauthorised platform is checked, with Douyin taking priority over
+            // Taobao; with both authorised, no per-platform check runs.
             var checkPlatform = multiPushAuthority switch
             {
-                _ when multiPushAuthority.IsDouyinAuthority => MultiPushPlatForm.DouYin,
-                _ when multiPushAuthority.IsTaobaoAuthority => MultiPushPlatForm.TaoBao,
+                _ when !multiPushAuthority.IsDouyinAuthority => MultiPushPlatForm.DouYin,
+                _ when !multiPushAuthority.IsTaobaoAuthority => MultiPushPlatForm.TaoBao,
                 _ => MultiPushPlatForm.None
             };
             if (checkPlatform != MultiPushPlatForm.None && Authority(checkPlatform))
@@ -158,11 +159,11 @@ namespace RENTEVIA.UI.Commands
                  
                 if (obj is MultiPushRoom room)
                 {
-                    roomService.Send(MultiPushCommand.Started, room);
+                    roomService.Send(MultiPushCommand.Start, room);
                 }
                 else
                 {
-                    roomService.Send(MultiPushCommand.Started);
+                    roomService.Send(MultiPushCommand.Start);
                 }
             };
 
@@ -191,11 +192,11 @@ namespace RENTEVIA.UI.Commands
                         return;
                     }
 
-                    roomService.Send(MultiPushCommand.Stopped, room);
+                    roomService.Send(MultiPushCommand.Stop, room);
                 }
                 else
                 {
-                    roomService.Send(MultiPushCommand.Stopped);
+                    roomService.Send(MultiPushCommand.Stop);
                 }
             }
 
@@ -266,7 +267,7 @@ namespace RENTEVIA.UI.Commands
                 window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 // The view model is disposed when its window closes, because each dialog creates a
                 // fresh one.
-                window.Closing += (s, a) => model.Dispose();
+                window.Closing += (s, a) => ((System.IDisposable)model).Dispose();
                 window.ShowDialog();
             }
         }
@@ -312,7 +313,7 @@ namespace RENTEVIA.UI.Commands
             model.SetPlatform(RoomList, new MultiPushRoom(), false);
             window.Owner = Application.Current?.MainWindow;
             window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            window.Closing += (s, a) => model.Dispose();
+            window.Closing += (s, a) => ((System.IDisposable)model).Dispose();
             window.ShowDialog();
         }
 

@@ -2,6 +2,7 @@ using Calabash.Common;
 using Calabash.Util.Win32;
 using Calabash.UI;
 using RENTEVIA.Abstract;
+using RENTEVIA.Services;
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -115,7 +116,14 @@ namespace RENTEVIA.UI.ViewModels
         }
 
         [Obfuscation(Exclude = true)]
-        public bool Muted => muted;
+        public bool Muted
+        {
+            get => muted;
+            set
+            {
+                if (hasDevice) obs_source_set_muted(GetSource(), value);
+            }
+        }
 
         [Obfuscation(Exclude = true)]
         public bool HasDevice => hasDevice;
@@ -124,7 +132,14 @@ namespace RENTEVIA.UI.ViewModels
         /// Scales the stored 0..1 volume to a percentage, e.g. 0.25 becomes 25.
         /// </summary>
         [Obfuscation(Exclude = true)]
-        public float Volume => volume * 100;
+        public float Volume
+        {
+            get => volume * 100;
+            set
+            {
+                if (hasDevice) obs_source_set_volume(GetSource(), value / 100);
+            }
+        }
 
         [Obfuscation(Exclude = true)]
         public bool Disabled
@@ -149,6 +164,52 @@ namespace RENTEVIA.UI.ViewModels
                 mute_signal.Disconnect();
                 volume_signal.Disconnect();
             }
+        }
+
+        /// <summary>
+        /// Follows the source now on this channel, or none when it is zero: reads its mute and
+        /// volume and listens to its mute and volume signals.
+        /// </summary>
+        private void Attach(IntPtr source)
+        {
+            hasDevice = source != IntPtr.Zero;
+            disabled = !hasDevice;
+            if (hasDevice)
+            {
+                muted = obs_source_muted(source);
+                volume = obs_source_get_volume(source);
+                var handler = obs_source_get_signal_handler(source);
+                mute_signal.Connect(handler, "mute", mute_changed_cb, IntPtr.Zero);
+                volume_signal.Connect(handler, "volume", volume_changed_cb, IntPtr.Zero);
+            }
+            else
+            {
+                mute_signal.Disconnect();
+                volume_signal.Disconnect();
+            }
+            NotifyAllChanged();
+        }
+
+        private void source_mute_signal_callback_handler(IntPtr data, IntPtr calldata)
+        {
+            muted = get_value_from_calldata<bool>(calldata, "muted");
+            NotifyMutedChanged();
+        }
+
+        private void source_volume_signal_callback_handler(IntPtr data, IntPtr calldata)
+        {
+            volume = get_value_from_calldata<float>(calldata, "volume");
+            NotifyVolumeChanged();
+        }
+
+        /// <summary>
+        /// Reads one value of its own size (a bool is one byte) from OBS calldata.
+        /// </summary>
+        private unsafe T get_value_from_calldata<T>(IntPtr calldata, string name) where T : unmanaged
+        {
+            T value = default;
+            calldata_get_data(calldata, name, (IntPtr)(&value), sizeof(T));
+            return value;
         }
 
         private void NotifyAllChanged()

@@ -131,13 +131,12 @@ namespace RENTEVIA.UI.ViewModels
         }
 
         /// <summary>
-        /// Unlike OnUserLogout, this sets visibility on the calling thread and does not call
-        /// Execute on the command that ShowLoginWindow returns.
+        /// Unlike OnUserLogout, this sets visibility on the calling thread.
         /// </summary>
         private void ShowLoginBrowser(NeedLogin e)
         {
             this.UserInfoVisibility = Visibility.Collapsed;
-            this.commonWindowManager.ShowLoginWindow();
+            this.commonWindowManager.ShowLoginWindow().Execute(null);
         }
 
         private void OnUserLogout(Calabash.Common.Messages.UserLogout e)

@@ -180,12 +180,13 @@ namespace RENTEVIA.UI.ViewModels
 
             NickName = userInfo.NickName;
             var vipInfo = vipService.GetVipInfo("taobao");
-            // Expiry is shown as a date only, e.g. 2024-03-05.
-            ExpireTime = vipInfo.ExpireTime.ToString("yyyy-MM-dd");
-            RemainDays = vipInfo.RemainDays.ToString();
+            // Expiry is shown as a date only, e.g. 2024-03-05; a user without a "taobao" entry
+            // (e.g. multi-push only) shows none.
+            ExpireTime = vipInfo?.ExpireTime.ToString("yyyy-MM-dd");
+            RemainDays = vipInfo?.RemainDays.ToString();
             // Only ever turns the badge on; an expired membership leaves the previous visibility
             // unchanged.
-            if (vipInfo.ExpireTime > DateTime.Now)
+            if (vipInfo != null && vipInfo.ExpireTime > DateTime.Now)
             {
                 IsVipValid = Visibility.Visible;
             }

@@ -1,0 +1,9 @@
+namespace RENTEVIA.Abstract
+{
+    /// <summary>
+    /// The live-room beauty page.
+    /// </summary>
+    public interface ILiveRoomBeauty
+    {
+    }
+}

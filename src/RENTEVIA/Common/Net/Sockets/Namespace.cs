@@ -1,0 +1,7 @@
+namespace RENTEVIA.Common.Net.Sockets
+{
+}
+
+namespace RENTEVIA.Common.Net.Sockets.EventArgs
+{
+}
