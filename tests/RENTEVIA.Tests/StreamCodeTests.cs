@@ -161,7 +161,7 @@ namespace RENTEVIA.Tests
         public async Task CookieVisitor_CompletesWithNoCookies_AndWithAll()
         {
             var manager = CefRequestContext.CreateContext(new CefRequestContextSettings(), null).GetCookieManager(null);
-            Assert.Empty(await manager.VisitAllCookiesAsync());
+            Assert.Empty(await manager.VisitAllCookiesAsync().WaitAsync(TimeSpan.FromSeconds(5)));
             manager.SetCookie("https://www.douyin.com/", new CefCookie { Name = "sessionid", Value = "abc" });
             manager.SetCookie("https://www.douyin.com/", new CefCookie { Name = "uid", Value = "9" });
             var cookies = await manager.VisitAllCookiesAsync().WaitAsync(TimeSpan.FromSeconds(5));

@@ -1,9 +1,9 @@
 namespace RENTEVIA.Abstract
 {
     /// <summary>
-    /// Browser handlers as the services hand them out. Each implementation derives from the
-    /// engine's handler class of the same kind (CefRequestHandler, CefLoadHandler, ...), which the
-    /// browser view models cast back to.
+    /// Browser handlers as the services hand them out. Request, load and display handlers derive
+    /// from the engine's class of the same kind (CefRequestHandler, ...), which the browser view
+    /// models cast back to.
     /// </summary>
     public interface IRequestHandler
     {
