@@ -10,7 +10,7 @@ namespace OBS
 {
     internal static class frontend
     {
-        private const int STREAMING_STARTING = 0, STREAMING_STARTED = 1, STREAMING_STOPPING = 2, STREAMING_STOPPED = 3, SCENE_CHANGED = 8;
+        private const int STREAMING_STARTING = 0, STREAMING_STARTED = 1, STREAMING_STOPPING = 2, STREAMING_STOPPED = 3;
 
         private static obs_instance obs => obs_instance.current;
 
@@ -113,14 +113,6 @@ namespace OBS
         internal static IntPtr obs_frontend_get_current_scene()
         {
             lock (obs.sync) return obs.current_scene.handle;
-        }
-
-        internal static void obs_frontend_set_current_scene(IntPtr scene)
-        {
-            var s = obs.get<obs_source>(scene);
-            if (s == null || s.id != "scene") return;
-            lock (obs.sync) obs.current_scene = s;
-            emit(SCENE_CHANGED);
         }
 
         internal static IntPtr obs_frontend_get_current_transition() => obs.transition.handle;
