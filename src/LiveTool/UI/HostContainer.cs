@@ -81,7 +81,8 @@ namespace LiveTool.UI
                     registration.InstancePerLifetimeScope();
                     break;
                 default:
-                    registration.InstancePerDependency();
+                    // Whoever asks for a new one disposes it (a window's view model, when it closes).
+                    registration.InstancePerDependency().ExternallyOwned();
                     break;
             }
         }
