@@ -27,7 +27,8 @@ namespace RENTEVIA.Tests
 
         public DanmuTests()
         {
-            host.Resolve<IDanmuWebsocketManager>();
+            // As the host does at start: every handler of the local server registers itself.
+            host.Resolve<IEnumerable<IWebSocketMessageHandler>>();
             roomService = host.Resolve<IRoomService>();
             feed = host.Resolve<DanmuFeedFactory>();
         }

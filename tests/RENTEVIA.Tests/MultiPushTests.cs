@@ -93,6 +93,8 @@ namespace RENTEVIA.Tests
             Assert.True(done());
         }
 
+        private static string Saved(string path) => File.Exists(path) ? File.ReadAllText(path) : "";
+
         private static string[] Ids(JObject frame) => frame["streams"].Select(s => (string)s["stream_id"]).ToArray();
 
         [Fact]
@@ -137,10 +139,15 @@ namespace RENTEVIA.Tests
             var b = Room("b", MultiPushPlatForm.JingDong);
             var liveRooms = host.Resolve<IMultiPushLiveRoomManager>();
             var live = DouyinLiveRoom("douyin-user", a.Stream.Id, "sessionid=a-long-cookie-value;");
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Calabash", "Rentevia", "MultiPush");
+            var file = Path.Combine(folder, "multipushconfig.json");
+            var liveFile = Path.Combine(folder, "user", a.Stream.Id);
+            await Until(() => Directory.Exists(Path.Combine(folder, "user")));
 
             rooms.Update(a);
             rooms.Update(b);
             liveRooms.Update(live);
+            await Until(() => Saved(file).Contains(b.Stream.Id) && Saved(liveFile).Contains("a-long-cookie"));
             a.Stream.Name = "a";
             a.PlatForm = MultiPushPlatForm.PinDuoDuo;
             rooms.Update(a);
@@ -149,8 +156,7 @@ namespace RENTEVIA.Tests
             liveRooms.Update(live);
 
             Assert.Equal(new[] { "Add a room with a long name", "Add b", "Changed a", "Delete b" }, events);
-            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Calabash", "Rentevia", "MultiPush", "multipushconfig.json");
-            await Until(() => File.Exists(file) && !File.ReadAllText(file).Contains(b.Stream.Id) && File.ReadAllText(file).Contains("\"a\""));
+            await Until(() => !Saved(file).Contains("\"stream_name\":\"a room") && Saved(liveFile).Contains("s=1;"));
             await Task.Delay(200);
 
             using (var next = new HostFixture())
