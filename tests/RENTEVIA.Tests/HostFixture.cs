@@ -9,6 +9,10 @@ using LiveTool.Common;
 using LiveTool.UI;
 using Microsoft.Extensions.Configuration;
 using RENTEVIA.App;
+using Xunit;
+
+// The fixtures share process-wide state (environment, the OBS stand-in), so test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace RENTEVIA.Tests
 {
@@ -20,6 +24,17 @@ namespace RENTEVIA.Tests
     public sealed class HostFixture : IDisposable
     {
         private readonly bool ownsAppData;
+
+        /// <summary>
+        /// The per-user application-data folder (XDG_CONFIG_HOME here) is a temp folder of the test run,
+        /// so no test reads or writes the machine's own.
+        /// </summary>
+        static HostFixture()
+        {
+            var config_home = Path.Combine(Path.GetTempPath(), "rentevia-tests-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(config_home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config_home);
+        }
 
         public HostFixture() : this(null)
         {
