@@ -4,9 +4,7 @@ using RENTEVIA.Abstract;
 using RENTEVIA.Abstract.Browser.Handler;
 using RENTEVIA.Abstract.Messages;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Text;
 using Xilium.CefGlue;
 
 namespace RENTEVIA.Services
@@ -86,38 +84,9 @@ namespace RENTEVIA.Services
             {
                 if (request.Url != null && request.Url.StartsWith(loginUrl))
                 {
-                    return new LoginResourceRequestHandler(loginService);
+                    return new CapturedResourceRequestHandler(s => new LoginCefResponseFilter(s), (f, url, body) => loginService.OnLoginResponse(body));
                 }
                 return null;
-            }
-        }
-
-        sealed class LoginResourceRequestHandler : CefResourceRequestHandler
-        {
-            private readonly LoginService loginService;
-            private readonly MemoryStream memoryStream = new MemoryStream();
-
-            public LoginResourceRequestHandler(LoginService loginService)
-            {
-                this.loginService = loginService;
-            }
-
-            protected override CefCookieAccessFilter GetCookieAccessFilter(CefBrowser browser, CefFrame frame, CefRequest request)
-            {
-                return null;
-            }
-
-            protected override CefResponseFilter GetResourceResponseFilter(CefBrowser browser, CefFrame frame, CefRequest request, CefResponse response)
-            {
-                return new LoginCefResponseFilter(memoryStream);
-            }
-
-            protected override void OnResourceLoadComplete(CefBrowser browser, CefFrame frame, CefRequest request, CefResponse response, CefUrlRequestStatus status, long receivedContentLength)
-            {
-                if (status == CefUrlRequestStatus.Success)
-                {
-                    loginService.OnLoginResponse(Encoding.UTF8.GetString(memoryStream.ToArray()));
-                }
             }
         }
     }
