@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Autofac;
 using Calabash.Common;
 using Calabash.Common.Messages;
+using Calabash.UI.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RENTEVIA.Abstract;
@@ -214,6 +216,43 @@ namespace RENTEVIA.Tests
 
             bus.Publish(new UserLogout());
             Assert.False(gate.IsMultiPushAuthority || gate.IsTaobaoAuthority || gate.IsDouyinAuthority);
+        }
+
+        /// <summary>
+        /// The start command's decision (WPF, not run here): "start all" checks the first idle room
+        /// of the unentitled platform, and the tip refuses it; "stop all" sends a stop. The codec
+        /// dialog edits only a config that holds both codecs.
+        /// </summary>
+        [Fact]
+        public async Task StartAllChecksTheIdleUnentitledDouyinRoom_StopAllStops_AndAnAudioOnlyConfigIsNotEdited()
+        {
+            var gate = host.Resolve<IMultiPushAuthorityService>();
+            var roomService = host.Resolve<IMultiPushRoomService>();
+            var idle = Room("idle douyin", MultiPushPlatForm.DouYin);
+            var live = Room("live", MultiPushPlatForm.Other, MultiPushStreamPushStatus.Start);
+            rooms.RoomListView = new List<IMultiPushRoom> { idle, live };
+            Assert.False(gate.IsDouyinAuthority);
+            Assert.Same(idle, rooms.RoomListView.First(r => r.PlatForm == MultiPushPlatForm.DouYin));
+            Assert.False(roomService.IsStart(idle.Status));
+            using (var plugin = await Plugin())
+            {
+                roomService.Send(MultiPushCommand.Stop);
+                var stop = await Next(plugin);
+                Assert.Equal(("Stopped", live.Stream.Id), ((string)stop["cmd"], Ids(stop).Single()));
+            }
+
+            using (var fresh = new MultiPushHost())
+            {
+                fresh.Host.Resolve<IMultiPushRoomService>();
+                var config = fresh.Host.Resolve<IMultiPushRoomProvider>().Config;
+                using (var plugin = await fresh.Host.ConnectAsync("multipush"))
+                {
+                    await plugin.SendTextAsync(@"{""cmd"":""UpdateCodec"",""acodec"":{""bitrate"":128,""cur_codec"":""aac"",""codecs"":[""aac""]}}");
+                    await Until(() => config.AudioCode?.Code == "aac");
+                }
+                var edit = (MultiPushCodeEdit)fresh.Host.Container.ResolveKeyed<IViewModel>("vm.assistant.rentevia.multiPushCodeEdit");
+                Assert.Equal((true, false), (edit.Audio != null, edit.Vedio != null));
+            }
         }
 
         [Fact]

@@ -99,9 +99,9 @@ namespace RENTEVIA.UI.Commands
             {
                 var checkRoom = false;
 
-                // A true bool parameter means "start all", so no single room is picked; a room
-                // parameter wins; otherwise the first room on the given platform is checked.
-                var room = obj is bool b && b ? null : obj is MultiPushRoom l ? l : RoomList.FirstOrDefault(p => p.PlatForm == platform);
+                // A false bool parameter means "stop all", so no room is checked; a room parameter
+                // wins; otherwise ("start all") the first room on the given platform is checked.
+                var room = obj is bool b && !b ? null : obj is MultiPushRoom l ? l : RoomList.FirstOrDefault(p => p.PlatForm == platform);
                 if (room != null && room.PlatForm == platform && !roomService.IsStart(room.Status))
                 {
                     // The result is inverted: true here means authority was refused and the caller

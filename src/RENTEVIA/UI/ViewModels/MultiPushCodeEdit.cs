@@ -59,9 +59,8 @@ namespace RENTEVIA.UI.ViewModels
 
         private void OnOkHandler(object obj)
         {
-            // The outer check lets in configs where only one of audio or video exists, yet the
-            // block below reads both and throws when one is null.
-            if(audio!=null||vedio!=null)
+            // Only a config with both audio and video is edited, since the block below reads both.
+            if(audio!=null&&vedio!=null)
             {
                 if (isChanged)
                 {
