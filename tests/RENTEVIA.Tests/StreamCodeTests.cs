@@ -104,36 +104,60 @@ namespace RENTEVIA.Tests
         }
 
         [Fact]
-        public void DouyinRooms_CookiesAreParsedIntoTheSessions_AndTheirLiveStateReachesTheBus()
+        public async Task DouyinAccounts_GetTheirOwnSessionsAndKeys_AndA30003RestartSavesTheNewKey()
         {
+            // A stored room's cookies are parsed into the session the service builds for it.
             var config = new MultiPushConfig();
-            var room = new MultiPushRoom { PlatForm = MultiPushPlatForm.DouYin };
-            room.Stream.Delay = "3";
-            config.Update(room);
-            var live = new MultiPushLiveRoom();
-            live.Update(new MultiPushLiveRoomUserInfo { UserId = "dy-1", Cookies = "sessionid=abc; ttwid=1|x=y;" });
-            live.Update(new MultiPushLiveRoomPlatForm { Id = room.Stream.Id, PlatForm = MultiPushPlatForm.DouYin });
-            live.Update(new MultiPushDoyuinLiveRoomProfile { RoomId = "r1", StreamId = "s1", MainCategory = "416", SubCategory = "1124" });
-            var service = new DouyinStreamCodeService(host.Resolve<IAuthority>(), bus, host.Resolve<LiveTool.Interface.ILiveModule>(),
-                new Rooms(config), new LiveRooms(live));
-            var states = Collect<DouyinLiveData>();
-
-            var kept = service.UpdateRoom("dy-1");
+            var stored = new MultiPushRoom { PlatForm = MultiPushPlatForm.DouYin };
+            stored.Stream.Delay = "3";
+            config.Update(stored);
+            var storedLive = new MultiPushLiveRoom();
+            storedLive.Update(new MultiPushLiveRoomUserInfo { UserId = "dy-1", Cookies = "sessionid=abc; ttwid=1|x=y;" });
+            storedLive.Update(new MultiPushLiveRoomPlatForm { Id = stored.Stream.Id, PlatForm = MultiPushPlatForm.DouYin });
+            storedLive.Update(new MultiPushDoyuinLiveRoomProfile { RoomId = "r1", StreamId = "s1", MainCategory = "416", SubCategory = "1124" });
+            var kept = new DouyinStreamCodeService(host.Resolve<IAuthority>(), bus, host.Resolve<LiveTool.Interface.ILiveModule>(),
+                new Rooms(config), new LiveRooms(storedLive)).UpdateRoom("dy-1");
             Assert.Equal(new[] { ("sessionid", "abc"), ("ttwid", "1|x=y") }, kept.CookieList.Select(c => (c.Name, c.Value)));
-            Assert.Equal(("r1", "s1", 3), (kept.RoomID, kept.StreamID, kept.Delay));
+            Assert.Equal(("416", "1124", 3), (kept.MainCategoryID, kept.SubCategoryID, kept.Delay));
 
-            var first = new DouyinStreamCodeSession { RoomInfo = new DouyinRoomInfo { UserID = "dy-2", RoomTitle = "a" } };
-            var again = new DouyinStreamCodeSession { RoomInfo = new DouyinRoomInfo { UserID = "dy-2", RoomTitle = "b" } };
-            service.AddSession(first);
-            service.AddSession(again);
-            service.Connect("dy-2");
-            first.Report(30003, "room ended");
-            again.Report(30003, "not kept");
+            // Two Douyin sign-ins, as the key window confirms them, in a program with its own multi-push files.
+            using var multiPush = new MultiPushHost();
+            var app = multiPush.Host;
+            var douyin = app.Resolve<IDouyinStreamCodeService>();
+            app.Resolve<IMultiPushRoomService>();
+            var sessions = new[] { "alpha", "beta" }.Select(cookie =>
+            {
+                var session = new DouyinStreamCodeSession();
+                session.RoomInfo = session.CreateRoom(new DouyinRoomInfo { CookieList = new List<Cookie> { new Cookie("sessionid", cookie) }, RoomTitle = "room " + cookie, Delay = 2 });
+                douyin.AddSession(session);
+                return session;
+            }).ToList();
+            var (a, b) = (sessions[0].RoomInfo, sessions[1].RoomInfo);
+            Assert.NotEqual(a.UserID, b.UserID);
+            Assert.NotEqual(a.LiveCode, b.LiveCode);
+            Assert.Equal(("room alpha", "room beta"), (douyin.UpdateRoom(a.UserID).RoomTitle, douyin.UpdateRoom(b.UserID).RoomTitle));
 
-            Assert.True(first.IsConnected);
-            Assert.Equal("b", service.UpdateRoom("dy-2").RoomTitle);
-            var state = Assert.Single(states);
-            Assert.Equal(("dy-2", 30003), (state.UserId, state.StatusCode));
+            // Douyin ends the pushing room with 30003: a new room is opened and its key saved.
+            var room = new MultiPushRoom { PlatForm = MultiPushPlatForm.DouYin, Status = MultiPushStreamPushStatus.Start };
+            (room.Stream.Path, room.Stream.Key) = (a.LiveUrl, a.LiveCode);
+            var rooms = app.Resolve<IMultiPushRoomProvider>();
+            rooms.Update(room);
+            rooms.RoomListView = new List<IMultiPushRoom> { room };
+            var live = new MultiPushLiveRoom();
+            live.Update(new MultiPushLiveRoomUserInfo { UserId = a.UserID, Cookies = "sessionid=alpha;" });
+            live.Update(new MultiPushLiveRoomPlatForm { Id = room.Stream.Id, PlatForm = MultiPushPlatForm.DouYin });
+            live.Update(new MultiPushDoyuinLiveRoomProfile { RoomId = a.RoomID, StreamId = a.StreamID });
+            app.Resolve<IMultiPushLiveRoomManager>().Update(live);
+            sessions[0].Report(30003, "stream expired");
+
+            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Calabash", "Rentevia", "MultiPush", "multipushconfig.json");
+            for (var i = 0; i < 100 && !(room.Stream.Key != a.LiveCode && File.ReadAllText(file).Contains(room.Stream.Key)); i++)
+            {
+                await Task.Delay(50);
+            }
+            Assert.Contains(room.Stream.Key, File.ReadAllText(file));
+            Assert.DoesNotContain(a.LiveCode, File.ReadAllText(file));
+            Assert.StartsWith("rtmp://", room.Stream.Path);
         }
 
         private sealed class Rooms : IMultiPushRoomProvider

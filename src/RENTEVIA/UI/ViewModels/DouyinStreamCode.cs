@@ -100,8 +100,6 @@ namespace RENTEVIA.UI.ViewModels
             }
             roomInfo.RoomTitle = RoomTitle;
             roomInfo.Delay = Delay;
-            roomInfo.LiveUrl = LiveUrl;
-            roomInfo.LiveCode = LiveCode;
             roomInfo.MainCategoryID ??= roomParameter.BaseCategory;
             roomInfo.SubCategoryID ??= roomParameter.Category;
             var session = new DouyinStreamCodeSession();
@@ -113,6 +111,10 @@ namespace RENTEVIA.UI.ViewModels
                 return;
             }
             session.RoomInfo = created;
+            LiveUrl = created.LiveUrl;
+            LiveCode = created.LiveCode;
+            TriggerPropertyChanged(null);
+            Message = null;
             douyinStreamCodeService.AddSession(session);
             reportService.SendStreamCode(StreamCodeType.Douyin);
             messageBus.Publish(created);
