@@ -10,7 +10,7 @@ namespace OBS
 {
     internal static class frontend
     {
-        private const int STREAMING_STARTING = 0, STREAMING_STARTED = 1, STREAMING_STOPPING = 2, STREAMING_STOPPED = 3;
+        private const int STREAMING_STARTING = 0, STREAMING_STARTED = 1, STREAMING_STOPPING = 2, STREAMING_STOPPED = 3, SCENE_CHANGED = 8;
 
         private static obs_instance obs => obs_instance.current;
 
@@ -116,6 +116,15 @@ namespace OBS
         }
 
         internal static IntPtr obs_frontend_get_current_transition() => obs.transition.handle;
+
+        /// <summary>
+        /// OBS side: the user picks another scene, and the frontend reports the change.
+        /// </summary>
+        internal static void set_current_scene(obs_source scene)
+        {
+            lock (obs.sync) obs.current_scene = scene;
+            emit(SCENE_CHANGED);
+        }
 
         internal static void obs_frontend_streaming_start()
         {

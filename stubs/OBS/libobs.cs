@@ -424,7 +424,8 @@ namespace OBS
 
         /// <summary>
         /// Calls every callback connected to <paramref name="signal"/> on the caller's thread with
-        /// the given values as calldata (pointers, integers as 8 bytes, floats, bools as 1 byte).
+        /// the given values as calldata (pointers, integers as 8 bytes, floats as doubles, as OBS
+        /// stores them, bools as 1 byte).
         /// </summary>
         private static void signal(signal_handler handler, string signal, params (string name, object value)[] values)
         {
@@ -435,7 +436,7 @@ namespace OBS
                 {
                     IntPtr p => BitConverter.GetBytes(p.ToInt64()).Take(IntPtr.Size).ToArray(),
                     long l => BitConverter.GetBytes(l),
-                    float f => BitConverter.GetBytes(f),
+                    float f => BitConverter.GetBytes((double)f),
                     bool b => new[] { (byte)(b ? 1 : 0) },
                     _ => throw new ArgumentException(name),
                 };

@@ -104,10 +104,13 @@ namespace RENTEVIA.Tests
         }
 
         [Fact]
-        public void CameraOfOtherAspectIsTurnedToFillCanvasAndItsLossIsReported()
+        public void CameraOfTheCurrentSceneIsTurnedToFillCanvasAlsoAfterASceneChange_AndItsLossIsReported()
         {
             var obs = frontend.launch();
             obs.cameras["usb-cam"] = new[] { "640x480", "1920x1080", "1280x720" };
+            // The current scene is not the last one listed.
+            var second = obs.create("scene", "场景 2");
+            obs.scenes.Add(second);
             using var host = new HostFixture();
             var camera = host.Resolve<ICameraHelper>();
             host.Resolve<IOBSHelper>().WaitOBSInit();
@@ -125,6 +128,13 @@ namespace RENTEVIA.Tests
             Assert.Equal(0, corners.Min(c => c.Y), 3);
             Assert.Equal(720, corners.Max(c => c.X), 3);
             Assert.Equal(1280, corners.Max(c => c.Y), 3);
+
+            var settings = obs.add(new obs_data());
+            settings.values["video_device_id"] = "usb-cam";
+            var other = obs_scene_add(second.handle, obs_source_create("dshow_input", "摄像头 2", settings.handle, IntPtr.Zero));
+            frontend.set_current_scene(second);
+            WaitUntil(() => obs_sceneitem_get_rot(other) == 90);
+            Assert.True(camera.Actived);
 
             var lost = false;
             camera.ActivedChanged += (s, e) => lost = !camera.Actived;

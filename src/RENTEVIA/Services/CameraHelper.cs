@@ -113,10 +113,13 @@ namespace RENTEVIA.Services
         private IntPtr get_current_scene()
         {
             var current_scene = IntPtr.Zero;
+            var current = obs_frontend_api.obs_frontend_get_current_scene();
+            obs_source_release(current);
             enum_proc_handler callback = (data, scene) =>
             {
+                if (scene != current) return true;
                 current_scene = scene;
-                return true;
+                return false;
             };
             obs_enum_scenes(callback, IntPtr.Zero);
             return current_scene;
@@ -401,6 +404,7 @@ namespace RENTEVIA.Services
             if (!UpdateDShowSetting(dshow, out var context))
                 return;
             var sceneitem = obs_scene_sceneitem_from_source(scene, dshow);
+            if (sceneitem == IntPtr.Zero) return;
             IntPtr obsSource = obs_scene_get_source(scene);
 
             OBSSignal obsSignal = new OBSSignal();

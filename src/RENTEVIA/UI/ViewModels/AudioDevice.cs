@@ -198,7 +198,7 @@ namespace RENTEVIA.UI.ViewModels
 
         private void source_volume_signal_callback_handler(IntPtr data, IntPtr calldata)
         {
-            volume = get_value_from_calldata<float>(calldata, "volume");
+            volume = (float)get_value_from_calldata<double>(calldata, "volume");
             NotifyVolumeChanged();
         }
 
