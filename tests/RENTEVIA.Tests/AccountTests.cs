@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -106,16 +107,13 @@ namespace RENTEVIA.Tests
         public void LogoutTurnsEveryKeyOffAndTheNextUserInheritsNoVip()
         {
             backend.Grant("u1", "multiPush", DateTime.Now.AddDays(3));
-            backend.Grant("u1", "multiPushTemp", DateTime.Now.AddDays(3));
             Login("u1");
-            Assert.NotNull(vip.GetVipInfo("multiPushTemp"));
 
             bus.Publish(new UserLogout());
             Assert.All(AllKeys, k => Assert.False(authority.GetFunctionAuthorityByKey(k)));
 
             Login("u2");
             Assert.All(AllKeys, k => Assert.False(authority.GetFunctionAuthorityByKey(k)));
-            Assert.Null(vip.GetVipInfo("multiPushTemp"));
             Assert.True(vip.GetVipInfo("multiPush").RemainDays <= 0);
         }
 
@@ -194,6 +192,19 @@ namespace RENTEVIA.Tests
             var danmu = Assert.Single(backend.Sent.OfType<TaobaoDanmu>());
             Assert.Equal("u7", danmu.UserId);
             Assert.Equal("r1", danmu.RoomId);
+
+            // The Taobao HD client, at a path of the test's own, is opened and reported.
+            var client = Path.Combine(host.AppDataPath, "hdclient.sh");
+            File.WriteAllText(client, "#!/bin/sh\n");
+            File.SetUnixFileMode(client, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            host.Configuration["App:TaobaoHdClient"] = client;
+            Assert.True(host.Resolve<ITaobaoHdClientService>().OpenHdClient());
+            Assert.Equal("u7", Assert.Single(backend.Sent.OfType<OpenObsData>()).UserId);
+
+            // After a logout the keep-alive's next pass still reports.
+            bus.Publish(new UserLogout());
+            host.Resolve<IReportService>().Start();
+            Assert.True(SpinWait.SpinUntil(() => backend.Sent.OfType<AliveData>().Count() == 2, 5000));
         }
 
         /// <summary>

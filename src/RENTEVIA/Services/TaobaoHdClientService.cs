@@ -14,10 +14,12 @@ namespace RENTEVIA.Services
     class TaobaoHdClientService : ITaobaoHdClientService
     {
         private readonly string clientPath;
+        private readonly IReportService reportService;
 
-        public TaobaoHdClientService(IConfiguration configuration)
+        public TaobaoHdClientService(IConfiguration configuration, IReportService reportService)
         {
             this.clientPath = configuration["App:TaobaoHdClient"];
+            this.reportService = reportService;
         }
 
         public bool IsServiceStarted { get; set; }
@@ -28,7 +30,7 @@ namespace RENTEVIA.Services
         }
 
         /// <summary>
-        /// False when the client is not found where the setting points.
+        /// False when the client is not found where the setting points; an opened client is reported.
         /// </summary>
         public bool OpenHdClient()
         {
@@ -38,6 +40,7 @@ namespace RENTEVIA.Services
                 return false;
             }
             Process.Start(new ProcessStartInfo(clientPath) { UseShellExecute = true });
+            reportService.SendTaobaoHD();
             return true;
         }
 

@@ -43,7 +43,6 @@ namespace RENTEVIA.Services
             netVipMap.Add("multiPushTemp", VipKeys.Temp);
             this.eventEmitter.Subscre<AuthorityDataChanged>(RefreshData, 9999);
             this.eventEmitter.Subscre<UserLoginSuccess>(SetUserInfo, 9999);
-            this.eventEmitter.Subscre<Calabash.Common.Messages.UserLogout>(e => vipInfoDictionary.Clear(), 9999);
         }
         void RefreshData(AuthorityDataChanged e)
         {

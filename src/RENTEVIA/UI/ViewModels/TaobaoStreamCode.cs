@@ -229,12 +229,12 @@ namespace RENTEVIA.UI.ViewModels
 
 
         /// <summary>
-        /// Write-only; supplies the window used to close the page and to host copy toasts.
+        /// Runs when the window closes, so a closed page handles no more codes or VIP updates.
         /// </summary>
-        public Window OwnerWindow {
-            set {
-                this.window = value;
-            }
+        protected override void Dispose()
+        {
+            messageBus.Desubscre<TaobaoStreamLiveCode>(OnStreamCode);
+            messageBus.Desubscre<VipUpdate>(OnVipUpdate);
         }
 
         /// <summary>
