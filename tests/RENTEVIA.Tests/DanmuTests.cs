@@ -10,6 +10,7 @@ using LiveTool.Interface.DataModels.Danmu;
 using LiveTool.UI.ViewModels;
 using Newtonsoft.Json.Linq;
 using RENTEVIA.Abstract;
+using RENTEVIA.Abstract.Messages.DanmuService;
 using Xilium.CefGlue;
 using Xunit;
 
@@ -105,6 +106,16 @@ namespace RENTEVIA.Tests
         }
 
         [Fact]
+        public void DouyinRoomIdWithSpacesAroundItConnectsTrimmed()
+        {
+            var room = roomService.CreateRoom("DouYin", " 7312345678 ");
+            roomService.Connect(room);
+
+            Assert.NotNull(WaitFor(() => feed.Find("DouYin", "7312345678")));
+            Assert.Equal("7312345678", room.RoomId);
+        }
+
+        [Fact]
         public async Task ConsolePageHandsTaobaoCookiesAndThePinduoduoRoomToTheRooms()
         {
             var (taobao, taobaoSession) = ConnectRoom("Taobao", "3003");
@@ -114,12 +125,17 @@ namespace RENTEVIA.Tests
             var browser = console.CreateBrowser("about:blank");
 
             console.Context.GetCookieManager(null).SetCookie("https://liveplatform.taobao.com/", new CefCookie { Name = "unb", Value = "42" });
+            var taken = 0;
+            host.Resolve<IMessageBus>().Subscre<DanmuServiceCookie>(e => Interlocked.Increment(ref taken), 0);
+            // The sign-in page names the console only in its query: no cookies are taken there.
+            browser.Deliver("https://login.taobao.com/member/login.jhtml?redirectURL=https%3A%2F%2Fliveplatform.taobao.com%2F", new byte[0], isNavigation: true);
             browser.Deliver("https://liveplatform.taobao.com/live/home/cargo-Analysis", new byte[0], isNavigation: true);
 
             var signedIn = WaitFor(() => feed.Find("Taobao", "3003") is DanmuFeedSession s && s != taobaoSession ? s : null);
             Assert.Equal("42", signedIn.Cookies["unb"]);
             Assert.False(taobaoSession.IsOpen);
             Assert.Equal("42", roomService.cookies["unb"]);
+            Assert.Equal(1, taken);
 
             browser.Deliver("https://mobile.yangkeduo.com/live_room.html?room_id=777", new byte[0], isNavigation: true);
 

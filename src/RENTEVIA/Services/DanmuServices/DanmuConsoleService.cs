@@ -53,8 +53,9 @@ namespace RENTEVIA.Services.DanmuServices
                 return;
             }
             // Taobao sends a visitor that is not signed in to its sign-in page, so the console
-            // page itself loads only once the account is signed in.
-            if (url.Contains("liveplatform.taobao.com"))
+            // page itself loads only once the account is signed in; the sign-in page carries the
+            // console address in its query, so only the console's own host counts.
+            if (new Uri(url).Host == "liveplatform.taobao.com")
             {
                 var cookies = await browser.GetHost().GetRequestContext().GetCookieManager(null).VisitAllCookiesAsync();
                 if (cookies == null || cookies.Count == 0)

@@ -250,18 +250,17 @@ namespace RENTEVIA.Services.DanmuServices
 
         /// <summary>
         /// Follows redirects on an http link and returns the last path segment. A segment of "404",
-        /// or any failure, gives an empty string. Input that is not a link is returned with no
-        /// trimming.
+        /// or any failure, gives an empty string. Input that is not a link is returned trimmed.
         /// </summary>
         private string DouyinUrlProcess(string text)
         {
             string id = text.Trim();
             try
             {
-                if (text.StartsWith("http"))
+                if (id.StartsWith("http"))
                 {
                     //可能是个完整的链接，手动解析
-                    HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(text);
+                    HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(id);
                     req.Method = "GET";
                     string[] uri = req.GetResponse().ResponseUri.AbsolutePath.Split('/');
                     id = uri[uri.Length - 1];
@@ -276,7 +275,7 @@ namespace RENTEVIA.Services.DanmuServices
                 }
                 else
                 {
-                    return text;
+                    return id;
                 }
             }
             catch (Exception)

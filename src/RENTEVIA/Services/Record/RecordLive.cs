@@ -31,7 +31,7 @@ namespace RENTEVIA.Services.Record
                     {
                         var cookies = await CefCookieManager.GetGlobal(null).VisitAllCookiesAsync();
                         var domain = Platform.Host.Substring(Platform.Host.IndexOf('.'));
-                        request.Headers.Add("Cookie", string.Join("; ", (cookies ?? new System.Collections.Generic.List<CefCookie>()).Where(c => c.Domain != null && c.Domain.EndsWith(domain)).Select(c => $"{c.Name}={c.Value}")));
+                        request.Headers.TryAddWithoutValidation("Cookie", string.Join("; ", (cookies ?? new System.Collections.Generic.List<CefCookie>()).Where(c => c.Domain != null && c.Domain.EndsWith(domain)).Select(c => $"{c.Name}={c.Value}")));
                     }
 
                     using (var response = await client.SendAsync(request, cancellationToken.Token))

@@ -108,9 +108,16 @@ namespace RENTEVIA.Services.Record
             session.NotifyChanged(ChangedType.Info, "已删除");
         }
 
+        /// <summary>
+        /// A session whose download runs keeps its status.
+        /// </summary>
         public void RecordStart(IRecordSession session)
         {
             session.IsRecording = true;
+            if (session.RecordStatus == RecordStatus.Running)
+            {
+                return;
+            }
             session.RecordStatus = RecordStatus.Start;
             session.NotifyChanged(ChangedType.Record, "开始录制");
             Download(session);
