@@ -151,12 +151,13 @@ namespace RENTEVIA.Tests
             sessions[0].Report(30003, "stream expired");
 
             var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Calabash", "Rentevia", "MultiPush", "multipushconfig.json");
-            for (var i = 0; i < 100 && !(room.Stream.Key != a.LiveCode && File.ReadAllText(file).Contains(room.Stream.Key)); i++)
+            string Saved() => File.Exists(file) ? File.ReadAllText(file) : "";
+            for (var i = 0; i < 100 && !(room.Stream.Key != a.LiveCode && Saved().Contains(room.Stream.Key)); i++)
             {
                 await Task.Delay(50);
             }
-            Assert.Contains(room.Stream.Key, File.ReadAllText(file));
-            Assert.DoesNotContain(a.LiveCode, File.ReadAllText(file));
+            Assert.Contains(room.Stream.Key, Saved());
+            Assert.DoesNotContain(a.LiveCode, Saved());
             Assert.StartsWith("rtmp://", room.Stream.Path);
         }
 
