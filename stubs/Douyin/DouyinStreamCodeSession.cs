@@ -50,12 +50,13 @@ namespace RENTEVIA.Abstract
             {
                 return new DouyinRoomInfo { StatusCode = 20003, Prompts = "用户未登录" };
             }
-            var streamId = RandomNumberGenerator.GetInt32(100_000_000, int.MaxValue).ToString() + RandomNumberGenerator.GetInt32(100_000_000, int.MaxValue);
+            string Digits() => RandomNumberGenerator.GetInt32(100_000_000, int.MaxValue).ToString() + RandomNumberGenerator.GetInt32(100_000_000, int.MaxValue);
+            var streamId = Digits();
             return new DouyinRoomInfo
             {
                 StatusCode = 0,
                 CookieList = douyinRoomInfo.CookieList,
-                RoomID = "7" + RandomNumberGenerator.GetInt32(100_000_000, int.MaxValue) + RandomNumberGenerator.GetInt32(100_000_000, int.MaxValue),
+                RoomID = "7" + Digits(),
                 RoomTitle = douyinRoomInfo.RoomTitle,
                 MainCategoryID = douyinRoomInfo.MainCategoryID,
                 SubCategoryID = douyinRoomInfo.SubCategoryID,

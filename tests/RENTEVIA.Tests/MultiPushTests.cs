@@ -95,7 +95,7 @@ namespace RENTEVIA.Tests
             Assert.True(done());
         }
 
-        private static string Saved(string path) => File.Exists(path) ? File.ReadAllText(path) : "";
+        internal static string Saved(string path) => File.Exists(path) ? File.ReadAllText(path) : "";
 
         private static string[] Ids(JObject frame) => frame["streams"].Select(s => (string)s["stream_id"]).ToArray();
 

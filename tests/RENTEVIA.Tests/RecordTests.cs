@@ -143,20 +143,13 @@ namespace RENTEVIA.Tests
         public async Task KuaishouRoomAddedBeforeSignIn_GetsNickAndTitleFromItsPage()
         {
             var session = (await Entitled().CreateSessionAsync("https://live.kuaishou.com/u/k9")).Item1;
-            var port = LiveTool.Interface.Common.FreePort.FindNextAvailableTCPPort(Random.Shared.Next(20000, 40000));
-            using var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            var server = Task.Run(async () =>
+            var port = StreamCodeTests.FreePort();
+            using var server = StreamCodeTests.Serve(port, new Dictionary<string, byte[]>
             {
-                var context = await listener.GetContextAsync();
-                var page = Encoding.UTF8.GetBytes("<script>{\"author\":{\"id\":\"k9\",\"name\":\"快手小店\"},\"caption\":\"今晚上新\",\"isLiving\":false}</script>");
-                await context.Response.OutputStream.WriteAsync(page, 0, page.Length);
-                context.Response.Close();
+                ["/u/k9"] = Encoding.UTF8.GetBytes("<script>{\"author\":{\"id\":\"k9\",\"name\":\"快手小店\"},\"caption\":\"今晚上新\",\"isLiving\":false}</script>"),
             });
 
             Assert.True(await session.Platform.Live.RefSourceAsync(new RecordRoom { RoomUrl = $"http://127.0.0.1:{port}/u/k9" }, new CancellationTokenSource()));
-            await server;
             Assert.Equal(("快手小店", "今晚上新", LiveStatus.Offline), (session.Room.Nick, session.Room.Title, session.Room.LiveStatus));
         }
 

@@ -151,13 +151,12 @@ namespace RENTEVIA.Tests
             sessions[0].Report(30003, "stream expired");
 
             var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Calabash", "Rentevia", "MultiPush", "multipushconfig.json");
-            string Saved() => File.Exists(file) ? File.ReadAllText(file) : "";
-            for (var i = 0; i < 100 && !(room.Stream.Key != a.LiveCode && Saved().Contains(room.Stream.Key)); i++)
+            for (var i = 0; i < 100 && !(room.Stream.Key != a.LiveCode && MultiPushTests.Saved(file).Contains(room.Stream.Key)); i++)
             {
                 await Task.Delay(50);
             }
-            Assert.Contains(room.Stream.Key, Saved());
-            Assert.DoesNotContain(a.LiveCode, Saved());
+            Assert.Contains(room.Stream.Key, MultiPushTests.Saved(file));
+            Assert.DoesNotContain(a.LiveCode, MultiPushTests.Saved(file));
             Assert.StartsWith("rtmp://", room.Stream.Path);
         }
 
@@ -243,7 +242,7 @@ namespace RENTEVIA.Tests
             }
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -252,7 +251,7 @@ namespace RENTEVIA.Tests
             return port;
         }
 
-        private static HttpListener Serve(int port, Dictionary<string, byte[]> files)
+        internal static HttpListener Serve(int port, Dictionary<string, byte[]> files)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
