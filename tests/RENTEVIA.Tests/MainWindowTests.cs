@@ -51,6 +51,9 @@ namespace RENTEVIA.Tests
             Assert.Equal(ToolBoxIds.OrderBy(id => id), tools.Select(t => t.SourceId).OrderBy(id => id));
             Assert.All(tools, t => Assert.False(string.IsNullOrEmpty(t.Text)));
             Assert.Equal(tools.OrderBy(t => t.Order), tools);
+
+            // Settings without the toolbox section give an empty toolbox.
+            Assert.Empty(new MoreTool(new Microsoft.Extensions.Configuration.ConfigurationBuilder().Build()));
         }
 
         [Fact]

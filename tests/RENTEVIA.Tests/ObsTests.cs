@@ -143,6 +143,38 @@ namespace RENTEVIA.Tests
         }
 
         [Fact]
+        public void ConfiguredCameraStaysChosen_AndASceneWithoutCameraIsReportedAtStart()
+        {
+            var obs = frontend.launch();
+            obs.cameras["usb-cam"] = new[] { "1280x720" };
+            obs.cameras["hd-cam"] = new[] { "1280x720" };
+            config_set_bool(obs.global_config.handle, "RENTEVIA", "HasDefaultProfile", true);
+            var settings = obs.add(new obs_data());
+            settings.values["video_device_id"] = "hd-cam";
+            obs_scene_add(obs.current_scene.handle, obs_source_create("dshow_input", "摄像头", settings.handle, IntPtr.Zero));
+            using (var host = new HostFixture())
+            {
+                host.Resolve<ICameraHelper>();
+                var camera = obs.current_scene.items.Single().source;
+                WaitUntil(() => camera.settings["actived_changed_event_name"] != null);
+                Assert.Equal("hd-cam", camera.settings["video_device_id"]);
+            }
+
+            // An OBS without the camera input: no camera is added, and its absence is reported.
+            obs = frontend.launch();
+            obs.input_types[0] = "no_camera_input";
+            using var other = new HostFixture();
+            var reported = false;
+            lock (obs.sync)
+            {
+                other.Resolve<ICameraHelper>().ActivedChanged += (s, e) => reported = true;
+            }
+            WaitUntil(() => reported);
+            Assert.Empty(obs.current_scene.items);
+            Assert.False(other.Resolve<ICameraHelper>().Actived);
+        }
+
+        [Fact]
         public void AudioDeviceFollowsMuteAndVolumeSignalsAndItsChannel()
         {
             frontend.launch();

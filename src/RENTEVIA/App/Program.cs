@@ -20,8 +20,8 @@ namespace RENTEVIA.App
             IStartupController startupController = new StartupController();
 
             // The mutex is never released or disposed. Keeping ownership for the life of the
-            // process is what blocks a second copy.
-            new Mutex(true, configure.ApplicationMutexName, out var createdNew);
+            // process is what blocks a second copy, so it is kept alive past the host's run.
+            var mutex = new Mutex(true, configure.ApplicationMutexName, out var createdNew);
           
             // A second copy signals the first copy's ShowMainWindow event and exits without
             // starting a host.
@@ -56,6 +56,7 @@ namespace RENTEVIA.App
             var port = FreePort.FindNextAvailableTCPPort(new Random().Next(52152, 62535));
             var host = new LiveToolHost(configure, startupController, environment_path, assemblies, port);
             host.Startup(args);
+            GC.KeepAlive(mutex);
         }
     }
 }

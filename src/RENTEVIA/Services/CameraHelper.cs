@@ -77,8 +77,9 @@ namespace RENTEVIA.Services
             {
                 needAdjustSize = true;
             }
-            var items = list.Where(p => p.Name == "video_device_id").FirstOrDefault().GetListItemValues().OfType<string>().ToList();
-            if (items.Any())
+            // A scene without a camera has no device list; a device that is still listed stays chosen.
+            var items = list.Where(p => p.Name == "video_device_id").FirstOrDefault()?.GetListItemValues().OfType<string>().ToList() ?? new List<string>();
+            if (items.Any() && !items.Contains(deviceId))
             {
                 settings.SetString("video_device_id", items.First());
                 obs_source_update(dshow, settings.GetPointer());
@@ -344,6 +345,8 @@ namespace RENTEVIA.Services
             var selected = rotate ? rotate_resolutions : fix_resolutions;
             if (!selected.Any())
             {
+                settings.Dispose();
+                properties.Dispose();
                 return false;
             }
 
@@ -494,12 +497,15 @@ namespace RENTEVIA.Services
                 lastTransform.scale.x = context.base_width / (float)context.resolution_cx;
                 lastTransform.scale.y = context.base_height / (float)context.resolution_cy;
             }
+            // The transform is applied again until its rotation is signalled, for at most about
+            // two seconds.
+            var attempts = 0;
             do
             {
                 obs_sceneitem_defer_update_begin(sceneitem);
                 obs_sceneitem_set_info(sceneitem, ref lastTransform);
                 obs_sceneitem_defer_update_end(sceneitem);
-            } while (!ready.WaitOne(20));
+            } while (!ready.WaitOne(20) && ++attempts < 100);
 
             obs_sceneitem_release(sceneitem);
             obsSignal.Disconnect();

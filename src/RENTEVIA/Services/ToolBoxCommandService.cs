@@ -117,7 +117,7 @@ namespace RENTEVIA.Services
 
         /// <summary>
         /// Paid check first; the record manager is created once and afterwards only hidden and
-        /// restored, never recreated.
+        /// restored, recreated only when it failed to open.
         /// </summary>
         private void OnLiveRecord()
         {
@@ -152,7 +152,7 @@ namespace RENTEVIA.Services
                 }
                 Win_LiveRecordManager = UIHelper.CreateWindow(module, "record/RecordManager.xaml", "vm.assistant.rentevia.recordmanager");
                 // Closing is cancelled so the window object and its view model survive; this keeps
-                // the same instance alive, which is why the cached field is never cleared.
+                // the same instance alive, which is why the cached field is kept once it is shown.
                 Win_LiveRecordManager.Closing += new CancelEventHandler((_, e) =>
                 {
                     e.Cancel = true;
@@ -161,7 +161,7 @@ namespace RENTEVIA.Services
                     Win_LiveRecordManager.ShowInTaskbar = false;
                 });
                 // Unlike the unauthorized tip, this uses MainWindow without a null check; if it is
-                // null the exception is swallowed by the catch below.
+                // null the catch below drops the window and shows the error.
                 Win_LiveRecordManager.Owner = Application.Current.MainWindow;
 
                 (Win_LiveRecordManager.DataContext as IRecordInit)?.Initialization();
@@ -170,7 +170,9 @@ namespace RENTEVIA.Services
             }
             catch (Exception ex)
             {
-
+                // A window that was never shown is not kept, so the next call builds it again.
+                Win_LiveRecordManager = null;
+                calabashToastHelper.ShowToast(Application.Current?.MainWindow, ex.Message, null);
             }
         }
 
@@ -539,7 +541,7 @@ namespace RENTEVIA.Services
             }
             catch (Exception ex)
             {
-
+                calabashToastHelper.ShowToast(Application.Current?.MainWindow, ex.Message, null);
             }
         }
         #endregion

@@ -69,6 +69,9 @@ namespace Calabash.UI.Behaviors
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
         public tagRECT[] rgrc;
-        public tagWINDOWPOS lppos;
+        /// <summary>
+        /// A pointer to the tagWINDOWPOS, as in the Win32 structure.
+        /// </summary>
+        public IntPtr lppos;
     }
 }

@@ -10,20 +10,24 @@ namespace RENTEVIA.Common.Extensions
     public static class ProcessExtensions
     {
         /// <summary>
-        /// Completes with Cancel if the token is already cancelled, Success on exit code 0,
+        /// Completes with Cancel if the token is already cancelled, Complete on exit code 0,
         /// otherwise Error. If the process cannot be started, the task faults with
         /// InvalidOperationException.
         /// </summary>
         public static Task<ProcessState> RunAsync(this Process process,CancellationTokenSource cancellationTokenSource)
         {
             var tcs = new TaskCompletionSource<ProcessState>();
-            // An already-cancelled source resolves the task at once, but the process is still
-            // started below. TrySetResult makes the later Exited result a no-op.
+            // An already-cancelled source resolves the task at once, and the process is not
+            // started.
             if (cancellationTokenSource.IsCancel())
+            {
                 tcs.TrySetResult(ProcessState.Cancel);
+                return tcs.Task;
+            }
              // Cancelling at any time kills the process. Kill throws if the process has not
-             // started or has already exited, which is why the exception is swallowed.
-             cancellationTokenSource.Token.Register(() =>
+             // started or has already exited, which is why the exception is swallowed. The
+             // registration ends with the task.
+             var registration = cancellationTokenSource.Token.Register(() =>
             {
                 try
                 {
@@ -33,6 +37,7 @@ namespace RENTEVIA.Common.Extensions
                 {
                 }
             });
+            tcs.Task.ContinueWith(_ => registration.Dispose());
             // Without this flag Exited never fires and the task would never complete.
             process.EnableRaisingEvents = true;
             process.Exited += (sender, e) =>
@@ -106,7 +111,7 @@ namespace RENTEVIA.Common.Extensions
         /// <summary>
         /// If filename is given, only processes whose main module path equals it exactly are
         /// killed. Reading MainModule can throw for processes of another bitness or with higher
-        /// rights, and the outer catch then stops the loop.
+        /// rights; such a process is passed over and the loop goes on.
         /// </summary>
         public static void KillProcess(this string processName,string filename=null)
         {
@@ -117,14 +122,14 @@ namespace RENTEVIA.Common.Extensions
                     foreach (var item in procs)
                     {
                         // 特殊处理，针对特殊进程执行的文件路径判断
-                        if (filename == null || item.MainModule.FileName== filename)
-                            try
-                            {
+                        try
+                        {
+                            if (filename == null || item.MainModule.FileName== filename)
                                 item.Kill();
-                            }
-                            catch (Exception)
-                            {
-                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
             }
             catch (Exception)

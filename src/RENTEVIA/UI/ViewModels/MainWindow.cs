@@ -48,20 +48,16 @@ namespace RENTEVIA.UI.ViewModels
             this.LiveControllerPanel = liveControllerPanel;
             this.cameraHelper = cameraHelper;
 
-            // Handles configuration that is already loaded and also subscribes to later readiness,
+            // Subscribes to later readiness before handling configuration that is already loaded,
             // so app info is filled in either order.
+            infoConfig.Ready += OnInfoConfigReady;
+
             if (infoConfig.IsReady)
             {
                 InfoConfigReady();
             }
 
             this.cameraHelper.ActivedChanged += OnCameraActivedChanged;
-
-            // This lambda is never unsubscribed, so the event keeps this view model alive.
-            infoConfig.Ready += (s, e) =>
-              {
-                  InfoConfigReady();
-              };
 
             TryAddOrUpdateValue(resource, "Version", versionProvider.CoreFileVersion);
 
@@ -89,6 +85,11 @@ namespace RENTEVIA.UI.ViewModels
                         calabashToastHelper.ShowToast(Application.Current.MainWindow, "未检测摄像头,请检查", option);
                     });
             });
+        }
+
+        private void OnInfoConfigReady(object sender, EventArgs e)
+        {
+            InfoConfigReady();
         }
 
         private void InfoConfigReady()
@@ -218,12 +219,20 @@ namespace RENTEVIA.UI.ViewModels
         }
 
         /// <summary>
-        /// Throws if OwnerWindow was never set, because window is still null. Loaded is not
-        /// unhooked here.
+        /// Unhooks the window, the camera, the app info and the message bus handlers.
         /// </summary>
         protected override void Dispose()
         {
-            window.Closing -= OnWindowClosing;
+            if (window != null)
+            {
+                window.Closing -= OnWindowClosing;
+                window.Loaded -= OnLoad;
+            }
+            cameraHelper.ActivedChanged -= OnCameraActivedChanged;
+            infoConfig.Ready -= OnInfoConfigReady;
+            messageBus.Desubscre<UserLoginSuccessBeforeSetCookies>(UserLoginSuccessBeforeSetCookiesHandler);
+            messageBus.Desubscre<NeedLogin>(ShowLoginBrowser);
+            messageBus.Desubscre<Calabash.Common.Messages.UserLogout>(OnUserLogout);
         }
     }
 }

@@ -19,8 +19,9 @@ namespace RENTEVIA.UI.ViewModels
                 option.BindPropertiesWithAttribute = true;
             });
 
-             // Get returns null when the section is missing, and AddRange throws on null.
-             AddRange(list);
+             // Get returns null when the section is missing, and then the toolbox is empty.
+             if (list != null)
+                 AddRange(list);
         }
     }
 }
