@@ -51,7 +51,7 @@ namespace RENTEVIA.Tests
             using (var socket = await host.ConnectAsync("multipush"))
             {
                 await socket.SendTextAsync("{\"cmd\":\"Status\",\"status_code\":\"7\"}");
-                Assert.Equal("\"status 7\"", await socket.ReceiveTextAsync());
+                Assert.Equal("status 7", await socket.ReceiveTextAsync());
                 Assert.True(provider.HasClient);
                 await socket.Socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
             }

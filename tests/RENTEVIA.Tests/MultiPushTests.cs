@@ -67,11 +67,11 @@ namespace RENTEVIA.Tests
         }
 
         /// <summary>
-        /// The next frame to the plugin: a JSON string holding the command's JSON.
+        /// The next frame to the plugin: the command's JSON object.
         /// </summary>
         private static async Task<JObject> Next(TestSocket plugin)
         {
-            return JObject.Parse(JsonConvert.DeserializeObject<string>(await plugin.ReceiveTextAsync()));
+            return JObject.Parse(await plugin.ReceiveTextAsync());
         }
 
         /// <summary>
@@ -168,8 +168,18 @@ namespace RENTEVIA.Tests
                 Assert.Equal(("a", MultiPushPlatForm.PinDuoDuo, "remark of a room with a long name"), (savedA.Stream.Name, savedA.PlatForm, savedA.Remark));
                 Assert.DoesNotContain(saved, r => r.Stream.Id == b.Stream.Id);
                 var savedLive = next.Resolve<IMultiPushLiveRoomManager>();
-                await Until(() => savedLive.LiveRoomCollection.Any(r => r.LiveRoomPlatForm.Id == a.Stream.Id));
-                Assert.Equal("s=1;", savedLive.LiveRoomCollection.Single(r => r.LiveRoomPlatForm.Id == a.Stream.Id).LiveRoomUserInfo.Cookies);
+                // An edit made while the saved rooms still load (held here) edits the saved room.
+                var edit = DouyinLiveRoom("douyin-user", a.Stream.Id, "s=2;");
+                Task editing;
+                lock (savedLive.LiveRoomCollection)
+                {
+                    editing = Task.Run(() => savedLive.Update(edit));
+                    System.Threading.Thread.Sleep(200);
+                }
+                await editing;
+                var reloaded = savedLive.LiveRoomCollection.Single(r => r.LiveRoomPlatForm.Id == a.Stream.Id);
+                Assert.NotSame(edit, reloaded);
+                Assert.Equal("s=2;", reloaded.LiveRoomUserInfo.Cookies);
             }
         }
 

@@ -128,7 +128,8 @@ namespace RENTEVIA.Services
                     };
                     roomconfig.Update(config.Stream);
 
-                    this.roomsConfig.Add(roomconfig);
+                    lock (this.roomsConfig)
+                        this.roomsConfig.Add(roomconfig);
 
                     this.RoomAdd?.Invoke(this, roomconfig);
                 }
@@ -150,7 +151,8 @@ namespace RENTEVIA.Services
 
                 if (roomconfig != null)
                 {
-                    this.roomsConfig.Remove(roomconfig);
+                    lock (this.roomsConfig)
+                        this.roomsConfig.Remove(roomconfig);
                     this.RoomDelete?.Invoke(this, roomconfig);
                 }
             }

@@ -36,18 +36,21 @@ namespace RENTEVIA.Services
 
         public void Update(IMultiPushLiveRoom item)
         {
-            // WaitOne with a zero timeout only checks the signal and does not wait, so calls made
-            // before loading finishes run against a partly filled list.
-            ReadyResetEvent.WaitOne(0);
+            // Waits until loading finishes, so a saved room is found and not added twice.
+            ReadyResetEvent.WaitOne();
 
-            // 查找是否已经存在相同的房间
-            var same = this.liveRoomCollection.FirstOrDefault(room => room.LiveRoomPlatForm.PlatForm == item.LiveRoomPlatForm.PlatForm
-                                                                    && room.LiveRoomPlatForm.Id == item.LiveRoomPlatForm.Id);
-
-            //不存在这个liveroom， 添加
-            if (same == null)
+            IMultiPushLiveRoom same;
+            lock (this.liveRoomCollection)
             {
-                this.liveRoomCollection.Add(item);
+                // 查找是否已经存在相同的房间
+                same = this.liveRoomCollection.FirstOrDefault(room => room.LiveRoomPlatForm.PlatForm == item.LiveRoomPlatForm.PlatForm
+                                                                        && room.LiveRoomPlatForm.Id == item.LiveRoomPlatForm.Id);
+
+                //不存在这个liveroom， 添加
+                if (same == null)
+                {
+                    this.liveRoomCollection.Add(item);
+                }
             }
 
             // 房间已存在，更新房间属性
@@ -77,15 +80,18 @@ namespace RENTEVIA.Services
 
         public void Delete(string id)
         {
-            ReadyResetEvent.WaitOne(0);
+            ReadyResetEvent.WaitOne();
 
             // Only Douyin rooms are removed from memory, while the file for the id is deleted for
             // every platform.
-            var room = this.liveRoomCollection.FirstOrDefault(room => room.LiveRoomPlatForm.PlatForm == MultiPushPlatForm.DouYin && room.LiveRoomPlatForm.Id == id);
-
-            if (room != null)
+            lock (this.liveRoomCollection)
             {
-                this.liveRoomCollection.Remove(room);
+                var room = this.liveRoomCollection.FirstOrDefault(room => room.LiveRoomPlatForm.PlatForm == MultiPushPlatForm.DouYin && room.LiveRoomPlatForm.Id == id);
+
+                if (room != null)
+                {
+                    this.liveRoomCollection.Remove(room);
+                }
             }
             string filename = Path.Combine(this.applicationDataPath, id);
             try
@@ -221,7 +227,8 @@ namespace RENTEVIA.Services
         /// </summary>
         public bool Exist(string userid)
         {
-            return this.liveRoomCollection.Any(liveroom => liveroom.LiveRoomUserInfo.UserId == userid);
+            lock (this.liveRoomCollection)
+                return this.liveRoomCollection.Any(liveroom => liveroom.LiveRoomUserInfo.UserId == userid);
         }
 
     }

@@ -30,7 +30,6 @@ namespace RENTEVIA.Services
         private readonly IMultiPushLiveRoomManager multiPushLiveRoomManager;
 
         private readonly string applicationDataPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Calabash", "Rentevia", "MultiPush");
-        private readonly object config_lock = new object();
         private static readonly object save_lock = new object();
 
         public MultiPushRoomProvider(IMultiPushDispactcher multiPushDispactcher, IMultiPushLiveRoomManager multiPushLiveRoomManager)
@@ -164,8 +163,9 @@ namespace RENTEVIA.Services
         public IEnumerable<IMultiPushRoom> RoomListView { get; set; }
 
         /// <summary>
-        /// Fire-and-forget; serialization takes config_lock but the Update and Remove calls change
-        /// config without it.
+        /// Fire-and-forget; each save serializes and writes under save_lock, so the last save
+        /// writes the newest config, and serialization holds the room list that the config locks
+        /// while it adds or removes a room.
         /// </summary>
         private void SaveConfig()
         {
@@ -174,17 +174,16 @@ namespace RENTEVIA.Services
             {
                 try
                 {
-                    string json = string.Empty;
-                    lock (this.config_lock)
-                    {
-                        json = Newtonsoft.Json.JsonConvert.SerializeObject(this.config, Newtonsoft.Json.Formatting.None);
-                    }
-
-                    var bytes = Encoding.UTF8.GetBytes(json);
-
-
                     lock (save_lock)
                     {
+                        string json = string.Empty;
+                        lock (this.config.RoomsConfig)
+                        {
+                            json = Newtonsoft.Json.JsonConvert.SerializeObject(this.config, Newtonsoft.Json.Formatting.None);
+                        }
+
+                        var bytes = Encoding.UTF8.GetBytes(json);
+
                         using (var stream = new FileStream(this.multipushconfigfile, FileMode.Create, FileAccess.Write))
                         {
 

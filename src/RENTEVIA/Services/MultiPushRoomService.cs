@@ -99,8 +99,8 @@ namespace RENTEVIA.Services
         private void OnDouyinLiveData(DouyinLiveData obj)
         {
             var liveroom = liveRoomManager.LiveRoomCollection.FirstOrDefault(a => a.LiveRoomUserInfo.UserId == obj.UserId);
-            // liveroom is dereferenced without a check, so this assumes a live room exists for
-            // every reported user id.
+            // A report for a user whose live room is gone is dropped.
+            if (liveroom is null) return;
             var room = roomProvider.RoomListView?.FirstOrDefault(h => h.Stream.Id == liveroom.LiveRoomPlatForm.Id);
 
             if (room is null) return;

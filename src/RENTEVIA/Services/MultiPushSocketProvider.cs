@@ -105,12 +105,12 @@ namespace RENTEVIA.Services
         public bool HasClient => Interlocked.Read(ref client_count) > 0;
 
         /// <summary>
-        /// Serialises data as JSON and sends it as a text frame to every client. Send passes a
-        /// string that is already JSON, so it goes out as a quoted JSON string.
+        /// Serialises data as JSON and sends it as a text frame to every client. A string is
+        /// already JSON (Send passes one), so it goes out as it is.
         /// </summary>
         void Reply(object data)
         {
-            var strdata = JsonConvert.SerializeObject(data);
+            var strdata = data as string ?? JsonConvert.SerializeObject(data);
             var buffer = Encoding.UTF8.GetBytes(strdata);
             clients.Values.ToList().ForEach(p =>
             {
@@ -121,13 +121,12 @@ namespace RENTEVIA.Services
         private void OnConnect(IWebSocketClient client)
         {
             if (!clients.TryAdd(client.Id, client)) return;
-            // Checked before the increment, so the status event fires true only on the change from
-            // zero to one client.
-            if (!HasClient)
+            // The increment tells which client took the count from zero to one, so the status
+            // event fires true only once for that change.
+            if (Interlocked.Increment(ref client_count) == 1)
             {
                 OnClientStatusChanged?.Invoke(this, true);
             }
-            Interlocked.Increment(ref client_count);
             clientConnect?.Invoke(this, client);
         }
 

@@ -224,11 +224,14 @@ namespace RENTEVIA.UI.Commands
                 return;
             }
 
-            // On a failed or refused connection nothing is shown and the start is dropped
-            // silently.
+            // A refused connection drops the start silently; a failed attempt shows its error.
             obsServiceProvider.TryConnectedObs().ContinueWith(p =>
             {
-                if (p.IsFaulted) return;
+                if (p.IsFaulted)
+                {
+                    Application.Current.Dispatcher.Invoke(() => messageBoxHelper.Show(Application.Current.MainWindow, p.Exception.GetBaseException().Message, "提示", MessageBoxButton.OK));
+                    return;
+                }
                 if (p.Result)
                 {
                     // This runs on a pool thread, so the wait does not block the UI;

@@ -420,8 +420,8 @@ namespace RENTEVIA.UI.ViewModels
 
         protected override void Dispose()
         {
-            // Only the DouyinRoomInfo subscription and the property-changed handlers are removed
-            // here.
+            // Both bus subscriptions and the property-changed handlers are removed here.
+            this.eventEmitter.Desubscre<OneKeyStreamCode>(OnStreamCodeHandler);
             this.eventEmitter.Desubscre<DouyinRoomInfo>(OnDouyinRoomInfoHandler);
             if (platform != null)
             {

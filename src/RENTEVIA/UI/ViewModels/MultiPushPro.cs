@@ -71,7 +71,8 @@ namespace RENTEVIA.UI.ViewModels
                 var item = roomList.FirstOrDefault(p => p.Stream.Id == e.Stream.Id);
                 if (item != null)
                 {
-                    roomList.Remove(item);
+                    lock (roomList)
+                        roomList.Remove(item);
                     TriggerPropertyChanged(nameof(RoomList));
                     
                     // The room removed from the list is sent, so the tool gets the Id that was
@@ -255,8 +256,10 @@ namespace RENTEVIA.UI.ViewModels
         private void OnStreamStatusMessageHandler(object sender, MultiPushStreamStatusMessage e)
         {
             // Figures for a stream Id not in the list are dropped. Only the StreamStatus
-            // sub-object is updated, and Status is left as it is.
-            var room = roomList.FirstOrDefault(room => room.Stream.Id == e.StreamId);
+            // sub-object is updated, and Status is left as it is. The list is read under its lock.
+            MultiPushRoom room;
+            lock (roomList)
+                room = roomList.FirstOrDefault(room => room.Stream.Id == e.StreamId);
             if (room != null)
             {
                 room.StreamStatus.LiveTime = e.LiveTime;
