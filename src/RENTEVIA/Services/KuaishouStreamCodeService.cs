@@ -310,7 +310,10 @@ namespace RENTEVIA.Services
                     win.Show();
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                logger.Error($"OpenStreamCodeWindow: {ex}");
+            }
         }
     }
 }

@@ -94,9 +94,9 @@ namespace RENTEVIA.Services.DanmuServices
 
 
         /// <summary>
-        /// Each call creates the window and adds two more bus subscriptions, even when the window
-        /// is not shown. Receiving cookies, or a non-empty room ID, closes the window that was
-        /// shown.
+        /// Each call creates the window; one that is not shown is closed at once. The shown window
+        /// adds two bus subscriptions, removed when it closes. Receiving cookies, or a non-empty
+        /// room ID, closes the window that was shown.
         /// </summary>
         private void OnOpenDanmuConsoleWindow(OpenDanmuConsoleWindow obj)
         {
@@ -109,20 +109,25 @@ namespace RENTEVIA.Services.DanmuServices
                     win.Owner = Application.Current.MainWindow;
                     // Only one console window is shown at a time. The flag is reset when the shown
                     // window closes.
+                    Action<DanmuServiceCookie> onCookie = null;
+                    Action<DanmuServiceRoomId> onRoomId = null;
                     if (!DanmuConsoleWindowOpned)
                     {
                         win.Closed += (object sender, EventArgs e) =>
                         {
                             DanmuConsoleWindowOpned = false;
+                            eventEmitter.Desubscre(onCookie);
+                            eventEmitter.Desubscre(onRoomId);
                         };
                         win.Show();
                         DanmuConsoleWindowOpned = true;
                     }
                     else
                     {
-                        win = null;
+                        win.Close();
+                        return;
                     }
-                    eventEmitter.Subscre<DanmuServiceCookie>((e) =>
+                    eventEmitter.Subscre<DanmuServiceCookie>(onCookie = (e) =>
                     {
                         if (win != null)
                         {
@@ -133,7 +138,7 @@ namespace RENTEVIA.Services.DanmuServices
                         }
                     }, 9999);
 
-                    eventEmitter.Subscre<DanmuServiceRoomId>((e) =>
+                    eventEmitter.Subscre<DanmuServiceRoomId>(onRoomId = (e) =>
                     {
                         if (win != null && !string.IsNullOrEmpty(e.RoomId))
                         {
@@ -262,7 +267,9 @@ namespace RENTEVIA.Services.DanmuServices
                     //可能是个完整的链接，手动解析
                     HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(id);
                     req.Method = "GET";
-                    string[] uri = req.GetResponse().ResponseUri.AbsolutePath.Split('/');
+                    string[] uri;
+                    using (var response = req.GetResponse())
+                        uri = response.ResponseUri.AbsolutePath.Split('/');
                     id = uri[uri.Length - 1];
                     if (id == "404")
                     {
