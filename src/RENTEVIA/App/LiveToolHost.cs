@@ -28,8 +28,7 @@ namespace RENTEVIA.App
         /// </summary>
         protected override string GetAppDataPath(IApplicationHostConfigure configure)
         {
-            var id = configure.AppId;
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Brightvine", id);
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Brightvine", configure.AppId);
         }
     }
 }
