@@ -130,7 +130,7 @@ namespace RENTEVIA.Services
         {
             var sources = new List<IntPtr>();
             Action<IntPtr> get_scene_items = null;
-            get_scene_items = (a) =>
+            get_scene_items = (parent) =>
             {
                 sceneitem_enum_callback callback = (s, item, data) =>
                 {
@@ -144,7 +144,7 @@ namespace RENTEVIA.Services
                     sources.Add(source);
                     return true;
                 };
-                obs_scene_enum_items(a, callback, IntPtr.Zero);
+                obs_scene_enum_items(parent, callback, IntPtr.Zero);
             };
             get_scene_items(scene);
             return sources.Where(source => obs_source_get_id(source) == "dshow_input").FirstOrDefault();
@@ -252,9 +252,9 @@ namespace RENTEVIA.Services
         private void SetItemTL(IntPtr item, Vector3 tl)
         {
             obs_sceneitem_get_pos(item, out var pos);
-            var temp = GetItemTL(item);
-            pos.x += tl.X - temp.X;
-            pos.y += tl.Y - temp.Y;
+            var current_tl = GetItemTL(item);
+            pos.x += tl.X - current_tl.X;
+            pos.y += tl.Y - current_tl.Y;
             obs_sceneitem_set_pos(item, out pos);
         }
 
@@ -312,12 +312,12 @@ namespace RENTEVIA.Services
         {
             context = new update_context();
             bool actived = false;
-            var c_setting0 = obs_source_get_private_settings(dshow_source);
-            if (obs_data_has_default_value(c_setting0, "device_actived"))
+            var private_settings = obs_source_get_private_settings(dshow_source);
+            if (obs_data_has_default_value(private_settings, "device_actived"))
             {
-                actived = obs_data_get_bool(c_setting0, "device_actived");
+                actived = obs_data_get_bool(private_settings, "device_actived");
             }
-            obs_data_release(c_setting0);
+            obs_data_release(private_settings);
             if (!actived) return false;
             var pt = obs_source_properties(dshow);
             var properties = new OBS.ObsProperties(pt);
@@ -392,10 +392,10 @@ namespace RENTEVIA.Services
 
         private IntPtr get_ptr_from_calldata(IntPtr calldata, string name)
         {
-            var index = Marshal.AllocHGlobal(IntPtr.Size);
-            calldata_get_data(calldata, name, index, IntPtr.Size);
-            var re = Marshal.PtrToStructure<IntPtr>(index);
-            Marshal.FreeHGlobal(index);
+            var buffer = Marshal.AllocHGlobal(IntPtr.Size);
+            calldata_get_data(calldata, name, buffer, IntPtr.Size);
+            var re = Marshal.PtrToStructure<IntPtr>(buffer);
+            Marshal.FreeHGlobal(buffer);
             return re;
         }
 
@@ -411,7 +411,7 @@ namespace RENTEVIA.Services
             IntPtr obsSource = obs_scene_get_source(scene);
 
             OBSSignal obsSignal = new OBSSignal();
-            long xxx = 0;
+            long left = 0;
 
             AutoResetEvent ready = new AutoResetEvent(false);
 
@@ -444,7 +444,7 @@ namespace RENTEVIA.Services
                     return cur_obsSource;
                 }
 
-                if (relative == "L") xxx = (long)x2;
+                if (relative == "L") left = (long)x2;
                 if (relative == "T")
                 {
                     var cur_source = get_sceneitem_scene(sceneitem);
