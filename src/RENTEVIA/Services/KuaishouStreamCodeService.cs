@@ -66,11 +66,11 @@ namespace RENTEVIA.Services
                 var json = JsonConvert.DeserializeObject<JObject>(sceneResponseString);
                 if (BizResultHandler(json, out string msg))
                 {
-                    var games = json.GetValue("content") as JObject;
-                    var jObject = games.GetValue("games") as JObject;
+                    var content = json.GetValue("content") as JObject;
+                    var games = content.GetValue("games") as JObject;
                     // "content.games" is an object, and each of its properties holds an array of
                     // {id, name} entries.
-                    foreach (var item in jObject)
+                    foreach (var item in games)
                     {
                         foreach (var obj in item.Value as JArray)
                         {
@@ -198,10 +198,10 @@ namespace RENTEVIA.Services
                         // published: neither a code nor an error.
                         if (index > 0)
                         {
-                            var response = pushUrl.Substring(0, index);
+                            var server = pushUrl.Substring(0, index);
                             var streamName = pushUrl.Substring(index + 1);
 
-                            messageBus.Publish(new KuaishouStreamLiveCode(response, streamName));
+                            messageBus.Publish(new KuaishouStreamLiveCode(server, streamName));
                         }
                     }
                     else
@@ -247,10 +247,10 @@ namespace RENTEVIA.Services
                     var index = pushUrl.LastIndexOf('/');
                     if (index > 0)
                     {
-                        var response = pushUrl.Substring(0, index);
+                        var server = pushUrl.Substring(0, index);
                         var streamName = pushUrl.Substring(index + 1);
 
-                        messageBus.Publish(new KuaishouStreamLiveCode(response, streamName));
+                        messageBus.Publish(new KuaishouStreamLiveCode(server, streamName));
                     }
                 }
                 else
