@@ -60,24 +60,24 @@ namespace RENTEVIA.Services.DanmuServices
         /// Expects a UTF-8 JSON object. A message without "sessionId", or with an unknown session,
         /// is silently ignored. Malformed JSON throws from the deserializer.
         /// </summary>
-        private void OnData(IWebSocketClient arg1, byte[] arg2, MessageType arg3)
+        private void OnData(IWebSocketClient client, byte[] data, MessageType messageType)
         {
-            var jObject = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(Encoding.UTF8.GetString(arg2));
+            var jObject = Newtonsoft.Json.JsonConvert.DeserializeObject<JObject>(Encoding.UTF8.GetString(data));
             if (jObject["sessionId"] != null)
             {
                 string sessionId = jObject["sessionId"].Value<string>();
                 if(roomService.FindRoom(sessionId) is IRoomSession roomSession)
                 {
                     var danmuComponent = roomSession.danmuComponent;
-                    // clients[arg1.Id] throws KeyNotFoundException if the client never connected.
-                    clients[arg1.Id].BindDispatcher(danmuComponent);
+                    // clients[client.Id] throws KeyNotFoundException if the client never connected.
+                    clients[client.Id].BindDispatcher(danmuComponent);
 
                     // A room that is already open gets no new OnRoomOpen event, so a late client
                     // receives a snapshot instead: platform info, a synthesized room-open message,
                     // then every current property value.
                     if (danmuComponent.Status == LiveTool.Interface.Services.RoomStatus.Open)
                     {
-                        clients[arg1.Id].OnPlatFormHandler();
+                        clients[client.Id].OnPlatFormHandler();
                         RoomOpenArgs roomOpenArgs = new RoomOpenArgs()
                         {
                             RoomInfo = danmuComponent.RoomInfo,
@@ -94,7 +94,7 @@ namespace RENTEVIA.Services.DanmuServices
                             { "type", "OnRoomOpen" },
                             { "data", roomOpenArgs }
                         };
-                        clients[arg1.Id].Reply(dictionary);
+                        clients[client.Id].Reply(dictionary);
                         // ToList takes a copy first, so each reply works from the collection as it
                         // was at that moment.
                         danmuComponent.PropertyValues.ToList().ForEach(p => {
@@ -103,7 +103,7 @@ namespace RENTEVIA.Services.DanmuServices
                                 { "type", "OnPropertyValueChange" },
                                 { "data", p }
                             };
-                            clients[arg1.Id].Reply(property);
+                            clients[client.Id].Reply(property);
                         });
                     }
                 }
@@ -116,10 +116,10 @@ namespace RENTEVIA.Services.DanmuServices
         /// </summary>
         private void OnClosed(IWebSocketClient client)
         {
-            if (clients[client.Id] is WS_DanmuPair d)
+            if (clients[client.Id] is WS_DanmuPair danmuPair)
             {
-                d.UnBindDispatcher();
-                clients.TryRemove(client.Id, out d);
+                danmuPair.UnBindDispatcher();
+                clients.TryRemove(client.Id, out danmuPair);
             }
              
             clientClosed?.Invoke(this, client);
