@@ -52,9 +52,9 @@ namespace RENTEVIA.Services.DanmuServices
             this.reportService = reportService;
             // When new cookies arrive, the shared dictionary is replaced in place and every room
             // re-reads its room info with them.
-            this.eventEmitter.Subscre<DanmuServiceCookie>((dic) => {
+            this.eventEmitter.Subscre<DanmuServiceCookie>((e) => {
                 cookies.Clear();
-                foreach (var item in dic.cookies)
+                foreach (var item in e.cookies)
                 {
                     cookies.Add(item.Key, item.Value);
                 }
@@ -267,10 +267,10 @@ namespace RENTEVIA.Services.DanmuServices
                     //可能是个完整的链接，手动解析
                     HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(id);
                     req.Method = "GET";
-                    string[] uri;
+                    string[] segments;
                     using (var response = req.GetResponse())
-                        uri = response.ResponseUri.AbsolutePath.Split('/');
-                    id = uri[uri.Length - 1];
+                        segments = response.ResponseUri.AbsolutePath.Split('/');
+                    id = segments[segments.Length - 1];
                     if (id == "404")
                     {
                         return "";
