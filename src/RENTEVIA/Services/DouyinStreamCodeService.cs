@@ -103,10 +103,10 @@ namespace RENTEVIA.Services
 
             // An existing session for the same user is updated in place, so its live-data
             // subscription is attached only once.
-            var tempSession = sessionList.FirstOrDefault(x => x.RoomInfo.UserID == session.RoomInfo.UserID);
-            if (tempSession != null)
+            var existingSession = sessionList.FirstOrDefault(x => x.RoomInfo.UserID == session.RoomInfo.UserID);
+            if (existingSession != null)
             {
-                tempSession.RoomInfo = session.RoomInfo;
+                existingSession.RoomInfo = session.RoomInfo;
             }
             else
             {
