@@ -58,8 +58,7 @@ namespace RENTEVIA.Services
             obs_frontend_api.obs_frontend_add_event_callback(obs_frontend_event_callback, IntPtr.Zero);
             var scene = get_current_scene();
             var dshow = get_dshow_source(scene);
-            var pt = obs_source_properties(dshow);
-            var properties = new OBS.ObsProperties(pt);
+            var properties = new OBS.ObsProperties(obs_source_properties(dshow));
             var settings = new OBS.ObsData(obs_source_get_settings(dshow));
             var list = properties.GetPropertyList();
             var deviceId = settings.GetString("video_device_id");
@@ -202,7 +201,7 @@ namespace RENTEVIA.Services
 
         private Matrix4x4 ConverToMatrix4x4(OBS.libobs.matrix4 value)
         {
-            var matrix = new Matrix4x4()
+            return new Matrix4x4()
             {
                 M11 = value.x.x,
                 M12 = value.x.y,
@@ -224,7 +223,6 @@ namespace RENTEVIA.Services
                 M43 = value.t.z,
                 M44 = value.t.w
             };
-            return matrix;
         }
 
         private void GetItemBox(IntPtr item, out Vector3 tl, out Vector3 br)
@@ -319,8 +317,7 @@ namespace RENTEVIA.Services
             }
             obs_data_release(private_settings);
             if (!actived) return false;
-            var pt = obs_source_properties(dshow);
-            var properties = new OBS.ObsProperties(pt);
+            var properties = new OBS.ObsProperties(obs_source_properties(dshow));
             var list = properties.GetPropertyList();
             obs_video_info ovi = default;
             obs_get_video_info(ref ovi);
@@ -372,8 +369,8 @@ namespace RENTEVIA.Services
             context.scale = scale;
             context.base_width = ovi.base_width;
             context.base_height = ovi.base_height;
-            context.resolution_cx = (uint)selected_re.cx;
-            context.resolution_cy = (uint)selected_re.cy;
+            context.resolution_cx = selected_re.cx;
+            context.resolution_cy = selected_re.cy;
             return true;
         }
 
@@ -419,17 +416,13 @@ namespace RENTEVIA.Services
             {
                 var setSceneitem = get_ptr_from_calldata(calldata, "item");
                 if (setSceneitem != sceneitem) return;
-                var name = get_ptr_from_calldata(calldata, "relative");
-                var relative = Marshal.PtrToStringAnsi(name);
-                var value = get_ptr_from_calldata(calldata, "propName");
-                var propName = Marshal.PtrToStringAnsi(value);
+                var relative = Marshal.PtrToStringAnsi(get_ptr_from_calldata(calldata, "relative"));
+                var propName = Marshal.PtrToStringAnsi(get_ptr_from_calldata(calldata, "propName"));
 
                 var x = Marshal.PtrToStructure<float>(get_ptr_from_calldata(calldata, "x"));
                 var y = Marshal.PtrToStructure<float>(get_ptr_from_calldata(calldata, "y"));
 
-                var ptr = get_ptr_from_calldata(calldata, "pos");
-                var dic = Marshal.PtrToStructure<OBS.Vector2>(ptr);
-                var currentPos = dic;
+                var currentPos = Marshal.PtrToStructure<OBS.Vector2>(get_ptr_from_calldata(calldata, "pos"));
                 var curTl = GetItemTL(sceneitem);
                 var x2 = currentPos.x + x;
                 var y2 = currentPos.y + y;
