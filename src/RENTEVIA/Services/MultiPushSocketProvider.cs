@@ -53,11 +53,10 @@ namespace RENTEVIA.Services
                     var msg = messasges.Take(cancellationTokenSource.Token);
                     if (msg != null)
                     {
-                        var t = msg.GetType();
                         Action<IRespMessage> action = null;
                         // Lookup uses the exact runtime type, so a handler registered for a base
                         // type or interface is never called.
-                        handlers.TryGetValue(t, out action);
+                        handlers.TryGetValue(msg.GetType(), out action);
                         if (action != null)
                         {
                             try
@@ -142,11 +141,10 @@ namespace RENTEVIA.Services
             clientClosed?.Invoke(this, client);
         }
 
-        private void OnData(IWebSocketClient arg1, byte[] arg2, MessageType arg3)
+        private void OnData(IWebSocketClient client, byte[] data, MessageType messageType)
         {
-            if (arg2 is null || arg2.Length == 0) return;
-            var strmsg = Encoding.UTF8.GetString(arg2);
-            IRespMessage msg = ToMessage(strmsg);
+            if (data is null || data.Length == 0) return;
+            IRespMessage msg = ToMessage(Encoding.UTF8.GetString(data));
             if (msg != null)
                 messasges.Add(msg);
         }
