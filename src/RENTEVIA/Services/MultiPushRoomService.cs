@@ -51,7 +51,7 @@ namespace RENTEVIA.Services
         /// Keeps the configured codec, resolution and code list and replaces only the bitrate, then
         /// stores the result and pushes both codecs to the engine as one UpdateCodec command.
         /// </summary>
-        private void OnMultiPushVideoCodeMessage(MultiPushVideoCodeMessage obj)
+        private void OnMultiPushVideoCodeMessage(MultiPushVideoCodeMessage message)
         {
             var audiocode = roomProvider.Config.AudioCode;
             var vedioCode = roomProvider.Config.VedioCode;
@@ -63,7 +63,7 @@ namespace RENTEVIA.Services
             var newCode = new MultiPushVedioCode
             {
                 Code = vedioCode.Code,
-                Bitrate = obj.Bitrate,
+                Bitrate = message.Bitrate,
                 Resolution = vedioCode.Resolution,
                 Min = vedioCode.Min,
                 CodeList = vedioCode.CodeList
@@ -96,15 +96,15 @@ namespace RENTEVIA.Services
         /// per user; any non-zero status stops the push; 30003 also refetches the room and restarts
         /// it.
         /// </summary>
-        private void OnDouyinLiveData(DouyinLiveData obj)
+        private void OnDouyinLiveData(DouyinLiveData liveData)
         {
-            var liveroom = liveRoomManager.LiveRoomCollection.FirstOrDefault(a => a.LiveRoomUserInfo.UserId == obj.UserId);
+            var liveroom = liveRoomManager.LiveRoomCollection.FirstOrDefault(liveroom => liveroom.LiveRoomUserInfo.UserId == liveData.UserId);
             // A report for a user whose live room is gone is dropped.
             if (liveroom is null) return;
-            var room = roomProvider.RoomListView?.FirstOrDefault(h => h.Stream.Id == liveroom.LiveRoomPlatForm.Id);
+            var room = roomProvider.RoomListView?.FirstOrDefault(room => room.Stream.Id == liveroom.LiveRoomPlatForm.Id);
 
             if (room is null) return;
-            if (obj.StatusCode == 0 && room.Status == MultiPushStreamPushStatus.Start)
+            if (liveData.StatusCode == 0 && room.Status == MultiPushStreamPushStatus.Start)
             {
                 // Skips if a chat-comment room with this user id already exists, so repeated
                 // status-0 reports do not open duplicate windows.
@@ -114,9 +114,9 @@ namespace RENTEVIA.Services
                 danmuRoomService.ConnectWithDanmuWindow(danmuroom);
             }
 
-            if (obj.StatusCode != 0)
+            if (liveData.StatusCode != 0)
             {
-                logger.Info($"抖音 {obj.UserId} -- {obj.StatusCode} -- {obj.Message} --  {obj.Prompts}直播失败，关闭直播");
+                logger.Info($"抖音 {liveData.UserId} -- {liveData.StatusCode} -- {liveData.Message} --  {liveData.Prompts}直播失败，关闭直播");
                 // Connecting and Stopping are excluded, so only rooms in Start or ReConnect are
                 // sent a Stopped command.
                 if (IsStart(room.Status, false, false))
@@ -124,7 +124,7 @@ namespace RENTEVIA.Services
                     Send("Stopped", room);
                 }
             }
-            if (obj.StatusCode == 30003)
+            if (liveData.StatusCode == 30003)
             {
                 var douyinStreamCodeService = streamCodeServices.FirstOrDefault(streamCodeService => streamCodeService.PlatForm == MultiPushPlatForm.DouYin) as IDouyinStreamCodeService;
                 if (douyinStreamCodeService != null)
@@ -137,7 +137,7 @@ namespace RENTEVIA.Services
 
                     if (liveroom is MultiPushLiveRoom multiPushLive)
                     {
-                        var lp = new MultiPushDoyuinLiveRoomProfile
+                        var profile = new MultiPushDoyuinLiveRoomProfile
                         {
                             LiveMode = douyinRoomInfo.GetMode,
                             RoomId = douyinRoomInfo.RoomID,
@@ -147,7 +147,7 @@ namespace RENTEVIA.Services
                             RoomName = douyinRoomInfo.RoomTitle
                         };
 
-                        multiPushLive.Update(lp);
+                        multiPushLive.Update(profile);
                         liveRoomManager.Update(multiPushLive);
                     }
 
@@ -165,7 +165,7 @@ namespace RENTEVIA.Services
                     .ContinueWith(t =>
                     {
                         Send("Started", room);
-                        logger.Info($"抖音 {obj.UserId} -- {obj.StatusCode} -- {obj.Message} --  {obj.Prompts}直播失败，已重新开启");
+                        logger.Info($"抖音 {liveData.UserId} -- {liveData.StatusCode} -- {liveData.Message} --  {liveData.Prompts}直播失败，已重新开启");
                     });
                 }
             }
@@ -242,37 +242,33 @@ namespace RENTEVIA.Services
                 {
                     DisConnectPlatform(room);
                 }
-                var stream = CopyStream(room);
-                streams.Add(stream);
+                streams.Add(CopyStream(room));
             }
             else
             {
                 // ToList gives a snapshot, so the list can change while this runs.
-                roomProvider.RoomListView?.ToList().ForEach(a =>
+                roomProvider.RoomListView?.ToList().ForEach(listedRoom =>
                 {
                     switch (cmd)
                     {
                         case "Started":
-                            if (IsStart(a.Status))
+                            if (IsStart(listedRoom.Status))
                                 break;
                             // Inside ForEach, return only skips this room; the other rooms are
                             // still started.
-                            if (!ConnectPlatformBeforeStart(a))
+                            if (!ConnectPlatformBeforeStart(listedRoom))
                                 return;
-                            var started = CopyStream(a);
-                            streams.Add(started);
+                            streams.Add(CopyStream(listedRoom));
                             break;
                         case "Stopped":
-                            if (IsStart(a.Status, false, false))
+                            if (IsStart(listedRoom.Status, false, false))
                             {
-                                DisConnectPlatform(a);
-                                var stopped = CopyStream(a);
-                                streams.Add(stopped);
+                                DisConnectPlatform(listedRoom);
+                                streams.Add(CopyStream(listedRoom));
                             }
                             break;
                         default:
-                            var stream = CopyStream(a);
-                            streams.Add(stream);
+                            streams.Add(CopyStream(listedRoom));
                             break;
                     }
                 });
