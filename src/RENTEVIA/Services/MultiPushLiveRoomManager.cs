@@ -117,8 +117,7 @@ namespace RENTEVIA.Services
             {
                 try
                 {
-                    string json = string.Empty;
-                    json = JsonConvert.SerializeObject(liveroom, Formatting.None);
+                    string json = JsonConvert.SerializeObject(liveroom, Formatting.None);
                     byte[] encoded = Encoding.UTF8.GetBytes(json);
                     lock (savelocker)
                     {
@@ -189,7 +188,7 @@ namespace RENTEVIA.Services
         {
             return await Task.Run(() =>
            {
-               IMultiPushLiveRoom obj = null;
+               IMultiPushLiveRoom liveroom = null;
                if (File.Exists(filename))
                {
                    try
@@ -209,16 +208,16 @@ namespace RENTEVIA.Services
 
                            if (!string.IsNullOrEmpty(content))
                            {
-                               obj = JsonConvert.DeserializeObject<MultiPushLiveRoom>(content);
+                               liveroom = JsonConvert.DeserializeObject<MultiPushLiveRoom>(content);
                            }
                        }
                    }
                    catch (Exception)
                    {
                    }
-                   return obj;
+                   return liveroom;
                }
-               return obj;
+               return liveroom;
            });
         }
 

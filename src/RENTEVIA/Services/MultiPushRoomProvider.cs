@@ -131,9 +131,7 @@ namespace RENTEVIA.Services
 
                     msg.Update(streams);
 
-                    string str = Newtonsoft.Json.JsonConvert.SerializeObject(msg);
-
-                    this.multiPushDispactcher.Send(str);
+                    this.multiPushDispactcher.Send(Newtonsoft.Json.JsonConvert.SerializeObject(msg));
 
                     //发送同步解码参数消息
                     if (acodec != null && vcodec != null)
