@@ -301,9 +301,7 @@ namespace RENTEVIA.Services
 
             get_scene_items(scene);
 
-            var target_source = sources.Where(source => obs_source_get_id(source) == "dshow_input").FirstOrDefault();
-
-            return target_source;
+            return sources.Where(source => obs_source_get_id(source) == "dshow_input").FirstOrDefault();
         }
 
         private void AddDShowSource()
