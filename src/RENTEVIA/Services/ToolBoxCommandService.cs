@@ -533,8 +533,7 @@ namespace RENTEVIA.Services
 
                 // The toast is shown only when the client reports it was opened; a false result
                 // shows nothing.
-                var b = taobaoHdClientService.OpenHdClient();
-                if (b)
+                if (taobaoHdClientService.OpenHdClient())
                 {
                     calabashToastHelper.ShowToast(Application.Current.MainWindow, "即将为您打开淘宝开播工具并解锁1080P清晰度", null);
                 }
