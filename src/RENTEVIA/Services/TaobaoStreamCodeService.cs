@@ -87,12 +87,12 @@ namespace RENTEVIA.Services
 
                 var win = UIHelper.CreateWindow(this.liveModule, "streamcode/taobaoStreamCode.xaml", "vm.assistant.rentevia.taobaoStreamCode");
 
-                var opsHelper = win.DataContext as ITaobaoStreamCode;
+                var viewModel = win.DataContext as ITaobaoStreamCode;
                 // If the DataContext does not implement ITaobaoStreamCode, the window still opens,
                 // just without the auto-close setting.
-                if (opsHelper != null)
+                if (viewModel != null)
                 {
-                    opsHelper.IsCompletedSuccessClose = windowStartConfig?.AutoClose ?? false;
+                    viewModel.IsCompletedSuccessClose = windowStartConfig?.AutoClose ?? false;
                 }
 
                 // The window falls back to the main window as owner so that CenterOwner
