@@ -37,17 +37,17 @@ namespace RENTEVIA.Services
         /// Binds the App:Update section, including non-public fields tagged with PropertyName.
         /// </summary>
         public UpdateConfigure(IConfiguration configuration) {
-            var c = configuration.GetSection("App:Update").Get<UpdateConfigureItem>(option => {
+            var item = configuration.GetSection("App:Update").Get<UpdateConfigureItem>(option => {
                 option.BindNonPublicProperties = true;
                 option.BindPropertiesWithAttribute = true;
             });
 
             // Get returns null when the section is missing, and window_size is null when its
             // "window" key is absent; either case throws here at construction.
-            this.Url = c.updateUrl;
-            this.LoggerUrl = c.loggerUrl;
+            this.Url = item.updateUrl;
+            this.LoggerUrl = item.loggerUrl;
             // Missing width or height keys bind to 0, giving a zero-sized dimension.
-            this.LoggerWindowSize = new Size(c.window_size.width,c.window_size.height);
+            this.LoggerWindowSize = new Size(item.window_size.width,item.window_size.height);
         }
         public string Url { get; }
         public string LoggerUrl { get; }
