@@ -163,11 +163,11 @@ namespace RENTEVIA.Services
         {
             try
             {
-                int Major = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo.FileMajorPart;
-                int Minxor = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo.FileMinorPart;
+                int major = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo.FileMajorPart;
+                int minor = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo.FileMinorPart;
                 int build = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo.FileBuildPart;
 
-                var version = new Version(Major, Minxor, build);
+                var version = new Version(major, minor, build);
                 // Versions at or below 2.0.1 are reported as 2.2.4. For example, a file version of
                 // 1.0.0 becomes "2.2.4", while 2.0.2 is kept as "2.0.2".
                 if (version <= new Version(2, 0, 1))
@@ -405,14 +405,14 @@ namespace RENTEVIA.Services
 
                 // If any of these registry values is missing, ToString throws and the whole CPU
                 // info becomes null. The usage report is still sent.
-                string cpuprio = Key.GetValue("~MHz").ToString(),
+                string cpufreq = Key.GetValue("~MHz").ToString(),
                     cpuid = Key.GetValue("Identifier").ToString(),
                     cpuname = Key.GetValue("ProcessorNameString").ToString(),
                     cpuvendor = Key.GetValue("VendorIdentifier").ToString();
 
                 return new UserCPUInfo
                 {
-                    freq = cpuprio,
+                    freq = cpufreq,
                     tag = cpuid,
                     name = cpuname,
                     vendor = cpuvendor,
