@@ -29,10 +29,10 @@ namespace RENTEVIA.UI
             // The module reads files beside the executable only when __USE_SITE_OF_ORIGIN_FILE__
             // parses as a boolean true; a missing, empty or unparsable value falls back to
             // embedded manifest resources.
-            bool use_fixed_response_file = Boolean.TryParse(Environment.GetEnvironmentVariable("__USE_SITE_OF_ORIGIN_FILE__"), out var result) && result;
+            bool useSiteOfOriginFile = Boolean.TryParse(Environment.GetEnvironmentVariable("__USE_SITE_OF_ORIGIN_FILE__"), out var result) && result;
 
             // 使用 资源文件 或 应用程序局部化文件 作为UI数据源
-            if (use_fixed_response_file)
+            if (useSiteOfOriginFile)
             {
                 var moduleProvider = new Internal_SiteOfOriginFileApplicationModule(loggerProvider, moduleId);
                 // One object serves as both the resource dictionary provider and the element
@@ -112,16 +112,16 @@ namespace RENTEVIA.UI
         {
             // Uses the same switch as RENTEVIAModule; both must agree or global styles and module views
             // come from different sources.
-            bool use_fixed_response_file = Boolean.TryParse(Environment.GetEnvironmentVariable("__USE_SITE_OF_ORIGIN_FILE__"), out var result) && result;
+            bool useSiteOfOriginFile = Boolean.TryParse(Environment.GetEnvironmentVariable("__USE_SITE_OF_ORIGIN_FILE__"), out var result) && result;
 
             // 使用 资源文件 或 应用程序局部化文件  作为UI数据源
-            IResourceDictionaryProvider initialize;
-            if (!use_fixed_response_file)
-                initialize = new Internal_ManifestResourceDictionariesProvider();
+            IResourceDictionaryProvider provider;
+            if (!useSiteOfOriginFile)
+                provider = new Internal_ManifestResourceDictionariesProvider();
             else
-                initialize = new Internal_SiteOfOriginFileResourceDictionariesProvider();
+                provider = new Internal_SiteOfOriginFileResourceDictionariesProvider();
 
-            this.internal_provider = initialize;
+            this.internal_provider = provider;
         }
 
         /// <summary>
