@@ -135,7 +135,7 @@ namespace RENTEVIA.UI.Commands
                 return;
             } 
 
-            void StartExpression()
+            void StartRooms()
             {
                 // Each missing device asks for confirmation; declining either one cancels the
                 // whole start.
@@ -167,10 +167,10 @@ namespace RENTEVIA.UI.Commands
                 }
             };
 
-            void StopExpression()
+            void StopRooms()
             {
                 // Stop is refused when no room is streaming, even if a specific room was passed.
-                if (RoomList.Any(platform => roomService.IsStart(platform.Status)) == false)
+                if (RoomList.Any(item => roomService.IsStart(item.Status)) == false)
                 {
                     messageBoxHelper.Show(Application.Current.MainWindow, "没有房间在开播", "提示", MessageBoxButton.OK);
                     return;
@@ -204,7 +204,7 @@ namespace RENTEVIA.UI.Commands
             // start/stop switch.
             if (obj is MultiPushRoom o && roomService.IsStart(o.Status) )
             {
-                StopExpression(); 
+                StopRooms(); 
                 return;
             }
 
@@ -212,7 +212,7 @@ namespace RENTEVIA.UI.Commands
             // parameter never reaches here.
             if (obj is bool start && start == false)
             {
-                StopExpression();
+                StopRooms();
                 return;
             }
 
@@ -220,7 +220,7 @@ namespace RENTEVIA.UI.Commands
             // the enum's default value and the code below tries to connect.
             if (obsStatus == MultiPushObsStatus.Connected)
             {
-                StartExpression();
+                StartRooms();
                 return;
             }
 
@@ -235,9 +235,9 @@ namespace RENTEVIA.UI.Commands
                 if (p.Result)
                 {
                     // This runs on a pool thread, so the wait does not block the UI;
-                    // StartExpression shows dialogs and must be marshalled back to the dispatcher.
+                    // StartRooms shows dialogs and must be marshalled back to the dispatcher.
                     Thread.Sleep(1500);
-                    Application.Current.Dispatcher.Invoke(() => StartExpression());
+                    Application.Current.Dispatcher.Invoke(() => StartRooms());
                 }
             });
         }
@@ -277,8 +277,7 @@ namespace RENTEVIA.UI.Commands
 
         void OnDelete(object sender, ExecutedRoutedEventArgs e)
         {
-            var obj = e.Parameter;
-            if (obj is MultiPushRoom room)
+            if (e.Parameter is MultiPushRoom room)
             {
                 if (roomService.IsStart(room.Status))
                 {
@@ -291,10 +290,10 @@ namespace RENTEVIA.UI.Commands
                  {
                      // The room is looked up again by stream name so the instance held by the
                      // provider is removed; rooms sharing a name would match the first one only.
-                     var platform = RoomList.FirstOrDefault(item => item.Stream.Name == room.Stream.Name);
-                     if (platform != null)
+                     var listedRoom = RoomList.FirstOrDefault(item => item.Stream.Name == room.Stream.Name);
+                     if (listedRoom != null)
                      {
-                         roomProvider.Remove(platform);
+                         roomProvider.Remove(listedRoom);
                      }
                  }
             }
