@@ -11,19 +11,19 @@ namespace RENTEVIA.UI.Commands
     class ToolBoxCommandConsumer : LiveTool.Common.CommandConsumer
     {
         readonly ICalabashModule module;
-        IMessageBoxHelper message;
+        IMessageBoxHelper messageBoxHelper;
         readonly Calabash.Common.IMessageBus messageBus;
         readonly Calabash.Common.ILogger logger;
         readonly IToolBoxCommandService toolBoxCommandService;
         public ToolBoxCommandConsumer(
             LiveTool.Interface.ILiveModule liveModule,
             Calabash.Common.IMessageBus messageBus,
-            IMessageBoxHelper message,
+            IMessageBoxHelper messageBoxHelper,
             Calabash.Common.ILoggerProvider loggerProvider,
             IToolBoxCommandService toolBoxCommandService)
         {
             module = liveModule;
-            this.message = message;
+            this.messageBoxHelper = messageBoxHelper;
             this.messageBus = messageBus;
             this.toolBoxCommandService = toolBoxCommandService;
             logger = loggerProvider.GetLogger("ToolBox");
