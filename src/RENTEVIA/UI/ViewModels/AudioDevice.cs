@@ -87,9 +87,9 @@ namespace RENTEVIA.UI.ViewModels
             var buff = Marshal.AllocHGlobal(IntPtr.Size);
             calldata_get_data(calldata, name, buff, IntPtr.Size);
 
-            IntPtr nativeType1 = Marshal.PtrToStructure<IntPtr>(buff);
+            IntPtr value = Marshal.PtrToStructure<IntPtr>(buff);
             Marshal.FreeHGlobal(buff);
-            return nativeType1;
+            return value;
         }
         private void channel_changed_signal_callback_handler(IntPtr data, IntPtr calldata)
         {

@@ -16,7 +16,7 @@ namespace RENTEVIA.UI.ViewModels
         private IDanmuConsoleService taobaoDanmuConsoleService;
         private IMessageBus messageBus;
         private readonly IReportService reportService;
-        private CefRequestContext content;
+        private CefRequestContext requestContext;
 
         [Obfuscation(Exclude = true)]
         public string Urll
@@ -39,7 +39,7 @@ namespace RENTEVIA.UI.ViewModels
             CefRequestContextSettings cefRequestContextSettings = new CefRequestContextSettings();
             cefRequestContextSettings.PersistSessionCookies = false;
             cefRequestContextSettings.PersistUserPreferences = false;
-            this.content = CefRequestContext.CreateContext(cefRequestContextSettings, null);
+            this.requestContext = CefRequestContext.CreateContext(cefRequestContextSettings, null);
             // The subscription handler is empty, so refresh messages currently cause nothing here.
             this.messageBus.Subscre((TaobaoDanmuConsoleRefresh e) =>
             {
@@ -61,7 +61,7 @@ namespace RENTEVIA.UI.ViewModels
         /// </summary>
         protected override CefRequestContext GetRequestContext()
         {
-            return this.content;
+            return this.requestContext;
         }
     }
 }

@@ -132,7 +132,7 @@ namespace RENTEVIA.UI.ViewModels
                 {
 
                     this.win = UIHelper.CreateWindow(this.calabashModule, "danmu/DanmuWindow.xaml", "vm.assistant.rentevia.danmuwindow");
-                    var win = this.win.DataContext as DanmuWindow;
+                    var danmuWindow = this.win.DataContext as DanmuWindow;
                     var baseUrl = "http://update.live-assistant.example:19845/taobaozhushou/desktopdanmu";
                     // Pinduoduo and Kuaishouapp reuse the douyin page and Jingdong the taobao
                     // page; an unknown platform keeps the window's default title and address.
@@ -147,8 +147,8 @@ namespace RENTEVIA.UI.ViewModels
                     };
                     if (titleAndUrl != null)
                     {
-                        win.Title = titleAndUrl.Title;
-                        win.Url = titleAndUrl.Url;
+                        danmuWindow.Title = titleAndUrl.Title;
+                        danmuWindow.Url = titleAndUrl.Url;
                     }
                     // Attached before showing so any close path disconnects the room.
                     this.win.Closed += this.Win_Closed;
