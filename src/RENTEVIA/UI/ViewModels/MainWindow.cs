@@ -32,10 +32,10 @@ namespace RENTEVIA.UI.ViewModels
         private Visibility loginBrowserVisibility;
         private Visibility userInfoVisibility = Visibility.Collapsed;
 
-        public MainWindow(IExitService exitService, IMoreTool moretool, ILoginWeb loginWeb, IVersionProvider versionProvider, IMessageBus messageBus, IMultiPushPro multiPushPro, IAppInfoConfigure appInfoConfigure, ILiveControllerPanel liveControllerPanel, NetWorkConfigure netWorkConfigure, IUserInfo userInfo, ICommonWindowManager commonWindowManager, ICameraHelper cameraHelper, IAudioController audioController, ICalabashToastHelper calabashToastHelper)
+        public MainWindow(IExitService exitService, IMoreTool moreTool, ILoginWeb loginWeb, IVersionProvider versionProvider, IMessageBus messageBus, IMultiPushPro multiPushPro, IAppInfoConfigure appInfoConfigure, ILiveControllerPanel liveControllerPanel, NetWorkConfigure netWorkConfigure, IUserInfo userInfo, ICommonWindowManager commonWindowManager, ICameraHelper cameraHelper, IAudioController audioController, ICalabashToastHelper calabashToastHelper)
         {
             this.exitService = exitService;
-            this.moreTool = moretool;
+            this.moreTool = moreTool;
             this.LoginWeb = loginWeb;
             this.messageBus = messageBus;
             this.multiPushPro = multiPushPro;
@@ -103,7 +103,7 @@ namespace RENTEVIA.UI.ViewModels
 
             // Before OwnerWindow is set, window is null and no change notification goes out; the
             // resource values are still stored.
-            window?.Dispatcher?.Invoke(() => { TriggerPropertyChanged("AppInfo"); }); ;
+            window?.Dispatcher?.Invoke(() => { TriggerPropertyChanged("AppInfo"); });
         }
 
         /// <summary>
