@@ -32,18 +32,18 @@ namespace RENTEVIA.UI.ViewModels
 
             this.OK = new CalabashCommand(OnOkHandler);
 
-            var _audio = this.platformProvider.Config.AudioCode;
-            var _vedio = this.platformProvider.Config.VedioCode;
+            var audioCode = this.platformProvider.Config.AudioCode;
+            var videoCode = this.platformProvider.Config.VedioCode;
 
-            if (_audio != null)
+            if (audioCode != null)
             {
-                this.audio = new MultiPushAudioCodeViewModel(_audio.Code, _audio.Bitrate, _audio.CodeList);
+                this.audio = new MultiPushAudioCodeViewModel(audioCode.Code, audioCode.Bitrate, audioCode.CodeList);
                 this.audio.PropertyChanged += OnCodeEditPropertyChanged;
             }
 
-            if(_vedio!=null)
+            if(videoCode!=null)
             {
-                this.vedio = new MultiPushVedioCodeViewModel(_vedio.Code, _vedio.Resolution, _vedio.Bitrate, _vedio.Min, _vedio.CodeList);
+                this.vedio = new MultiPushVedioCodeViewModel(videoCode.Code, videoCode.Resolution, videoCode.Bitrate, videoCode.Min, videoCode.CodeList);
                 this.vedio.PropertyChanged += OnCodeEditPropertyChanged;
             }
         }
@@ -66,16 +66,16 @@ namespace RENTEVIA.UI.ViewModels
                 {
                     // The provider is updated before the dispatcher gets the UpdateCodec command;
                     // both use the same edited values.
-                    this.platformProvider.Update((IMultiPushAudioCode)this.audio);
-                    this.platformProvider.Update((IMultiPushVedioCode)this.vedio);
-                    MultiPushAudioCode a = new MultiPushAudioCode()
+                    this.platformProvider.Update(this.audio);
+                    this.platformProvider.Update(this.vedio);
+                    MultiPushAudioCode audioCode = new MultiPushAudioCode()
                     {
                         Code = this.audio.Code,
                         Bitrate = this.audio.Bitrate,
                         CodeList = this.audio.CodeList
                     };
 
-                    MultiPushVedioCode message = new MultiPushVedioCode()
+                    MultiPushVedioCode videoCode = new MultiPushVedioCode()
                     {
                         Code = this.vedio.Code,
                         Bitrate = this.vedio.Bitrate,
@@ -89,8 +89,8 @@ namespace RENTEVIA.UI.ViewModels
                     var json = JsonConvert.SerializeObject(new Dictionary<string, object>
                     {
                         { "cmd", "UpdateCodec" },
-                        { "acodec", a },
-                        { "vcodec", message }
+                        { "acodec", audioCode },
+                        { "vcodec", videoCode }
                     });
 
                     this.multiPushDispactcher.Send(json);
