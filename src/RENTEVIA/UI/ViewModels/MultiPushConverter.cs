@@ -74,18 +74,18 @@ namespace RENTEVIA.UI.ViewModels
         /// A null room yields an empty MultiPushRoom instead of null. The source's Stream must not
         /// be null.
         /// </summary>
-        internal static MultiPushRoom Convert(this IMultiPushRoom multiPushPlatForm)
+        internal static MultiPushRoom Convert(this IMultiPushRoom room)
         {
             MultiPushRoom multiPushRoom = new MultiPushRoom();
-            if (multiPushPlatForm != null)
+            if (room != null)
             {
-                multiPushRoom.Stream.Key=multiPushPlatForm.Stream.Key;
-                multiPushRoom.Stream.Name=multiPushPlatForm.Stream.Name;
-                multiPushRoom.Stream.Path=multiPushPlatForm.Stream.Path;
-                multiPushRoom.Stream.Delay=multiPushPlatForm.Stream.Delay;
-                multiPushRoom.Stream.Id = multiPushPlatForm.Stream.Id;
-                multiPushRoom.PlatForm=multiPushPlatForm.PlatForm;
-                multiPushRoom.Remark=multiPushPlatForm.Remark;
+                multiPushRoom.Stream.Key=room.Stream.Key;
+                multiPushRoom.Stream.Name=room.Stream.Name;
+                multiPushRoom.Stream.Path=room.Stream.Path;
+                multiPushRoom.Stream.Delay=room.Stream.Delay;
+                multiPushRoom.Stream.Id = room.Stream.Id;
+                multiPushRoom.PlatForm=room.PlatForm;
+                multiPushRoom.Remark=room.Remark;
             }
 
             return multiPushRoom;
@@ -113,15 +113,15 @@ namespace RENTEVIA.UI.ViewModels
         /// <summary>
         /// Unlike the other overloads, there is no null check here, so a null room throws.
         /// </summary>
-        internal static MultiPushStream Convert(this MultiPushRoom paltform)
+        internal static MultiPushStream Convert(this MultiPushRoom room)
         {
             return new MultiPushStream()
             {
-                Key = paltform.Stream.Key,
-                Id = paltform.Stream.Id,
-                Name = paltform.Stream.Name,
-                Path = paltform.Stream.Path,
-                Delay = paltform.Stream.Delay
+                Key = room.Stream.Key,
+                Id = room.Stream.Id,
+                Name = room.Stream.Name,
+                Path = room.Stream.Path,
+                Delay = room.Stream.Delay
 
             };
         }
