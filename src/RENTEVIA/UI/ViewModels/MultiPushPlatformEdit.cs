@@ -143,10 +143,10 @@ namespace RENTEVIA.UI.ViewModels
 
         private void OnGetStreamCodeHandler(object obj)
         {
-            OnStreamCodeHanler();
+            OpenStreamCodeWindow();
         }
 
-        private void OnStreamCodeHanler()
+        private void OpenStreamCodeWindow()
         {
             // With no service for the chosen platform, nothing opens and the fields stay as they
             // are.
@@ -204,15 +204,15 @@ namespace RENTEVIA.UI.ViewModels
             this.platform.Stream.Key = from.Key;
             this.platform.Stream.Delay = from.Delay;
 
-            (this.platform as INotifyPropertyChanged).PropertyChanged += OnCodeEditPropertyChanged;
-            (this.platform.Stream as INotifyPropertyChanged).PropertyChanged += OnCodeEditPropertyChanged;
+            (this.platform as INotifyPropertyChanged).PropertyChanged += OnRoomPropertyChanged;
+            (this.platform.Stream as INotifyPropertyChanged).PropertyChanged += OnRoomPropertyChanged;
 
             // This must run after the copy and handlers are set, because it reads the copied
             // platform, Id and stream fields.
             InitEditRoomInfo();
         }
 
-        private void OnCodeEditPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void OnRoomPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Any property change on the room or its stream marks the dialog dirty; OK then saves
             // only when this flag is set.
@@ -224,12 +224,11 @@ namespace RENTEVIA.UI.ViewModels
             {
                 if (!first)
                 {
-                    var v = string.Empty;
-                    platform.Remark = v;
+                    platform.Remark = string.Empty;
                     this.platform.Stream.Delay = "0";
-                    this.platform.Stream.Path = v;
-                    this.platform.Stream.Key = v;
-                    this.platform.Stream.Name = v;
+                    this.platform.Stream.Path = string.Empty;
+                    this.platform.Stream.Key = string.Empty;
+                    this.platform.Stream.Name = string.Empty;
                 }
 
                 if (first)
@@ -271,11 +270,10 @@ namespace RENTEVIA.UI.ViewModels
                     // Empty category ids are sent as "0".
                     var mainCategoryID = string.IsNullOrEmpty(profile.MainCategory) ? "0" : profile.MainCategory;
                     var subCategoryID = string.IsNullOrEmpty(profile.SubCategory) ? "0" : profile.SubCategory;
-                    var getMode = profile.LiveMode;
 
                     douyinRoomInfo.MainCategoryID = mainCategoryID;
                     douyinRoomInfo.SubCategoryID = subCategoryID;
-                    douyinRoomInfo.GetMode = getMode;
+                    douyinRoomInfo.GetMode = profile.LiveMode;
                 }
 
                 douyinRoomInfo.CookieList = cookies;
@@ -307,9 +305,8 @@ namespace RENTEVIA.UI.ViewModels
 
             cookiesStr.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(x =>
             {
-                var cookie = x.Split('=', 2);
-                var tmpCookie = new Cookie(cookie[0], cookie[1]);
-                result.Add(tmpCookie);
+                var parts = x.Split('=', 2);
+                result.Add(new Cookie(parts[0], parts[1]));
             });
 
             return result;
@@ -361,7 +358,7 @@ namespace RENTEVIA.UI.ViewModels
             {
                 if (!multiPushAuthorityService.Authority(new WindowStartConfig(true, this.window), MultiPushPlatForm.DouYin)) return;
                 window.Hide();
-                OnStreamCodeHanler();
+                OpenStreamCodeWindow();
             }
             else if (this.platform.PlatForm == MultiPushPlatForm.TaoBao && !multiPushAuthorityService.Authority(new WindowStartConfig(true, this.window), MultiPushPlatForm.TaoBao))
             {
@@ -383,7 +380,7 @@ namespace RENTEVIA.UI.ViewModels
                 {
                     if (this.messageBoxHelper.Show(window, "直播地址不正确，是否要自动获取？", "错误", MessageBoxButton.OKCancel, true) == MessageBoxResult.OK)
                     {
-                        OnStreamCodeHanler();
+                        OpenStreamCodeWindow();
                     }
                 }
                 else
@@ -425,10 +422,10 @@ namespace RENTEVIA.UI.ViewModels
             this.eventEmitter.Desubscre<DouyinRoomInfo>(OnDouyinRoomInfoHandler);
             if (platform != null)
             {
-                (platform as INotifyPropertyChanged).PropertyChanged -= OnCodeEditPropertyChanged;
+                (platform as INotifyPropertyChanged).PropertyChanged -= OnRoomPropertyChanged;
                 if (platform.Stream != null)
                 {
-                    (platform.Stream as INotifyPropertyChanged).PropertyChanged -= OnCodeEditPropertyChanged;
+                    (platform.Stream as INotifyPropertyChanged).PropertyChanged -= OnRoomPropertyChanged;
                 }
             }
         }
