@@ -30,11 +30,11 @@ namespace RENTEVIA.UI.ViewModels
         private ObservableCollection<MultiPushRoom> roomList = new ObservableCollection<MultiPushRoom>();
         private bool isAllStart;
 
-        public MultiPushPro(ILoggerProvider loggerProvider, IMultiPushRoomProvider platformProvider,
+        public MultiPushPro(ILoggerProvider loggerProvider, IMultiPushRoomProvider roomProvider,
             IMultiPushDispactcher multiPushDispactcher, IObsServiceProvider obsServiceProvider,
             IMultiPushRoomService roomService)
         {
-            this.roomProvider = platformProvider;
+            this.roomProvider = roomProvider;
             this.multiPushDispactcher = multiPushDispactcher;
             this.obsServiceProvider = obsServiceProvider;
             this.roomService = roomService;
@@ -42,7 +42,7 @@ namespace RENTEVIA.UI.ViewModels
             this.multiPushDispactcher.OnStreamMessage += OnStreamMessageHandler;
             this.multiPushDispactcher.OnStreamStatusMessage += OnStreamStatusMessageHandler;
             this.multiPushDispactcher.OnConnectStatusMessage += OnConnectStatusMessage;
-            roomList.CollectionChanged += OnPlatformListChanged;
+            roomList.CollectionChanged += OnRoomListChanged;
             
             this.obsServiceProvider.ObsStatusChanged += ObsConnectStatusChanged;
             
@@ -52,7 +52,7 @@ namespace RENTEVIA.UI.ViewModels
             roomProvider.Config.RoomChanged += OnRoomChanged;
             roomProvider.Config.RoomDelete += OnRoomDelete;
             
-            InitPlatFormList();
+            InitRoomList();
         }
 
         /// <summary>
@@ -191,8 +191,7 @@ namespace RENTEVIA.UI.ViewModels
                 {
                     // The tool's connection code is mapped to a push status. The room is looked up
                     // before switching to the UI thread.
-                    var status = MultiPushConverter.ConvertToStreamStatusCode(e.Code);
-                    item.Status = status;
+                    item.Status = MultiPushConverter.ConvertToStreamStatusCode(e.Code);
                     
                     TriggerPropertyChanged(nameof(RoomList));
                 });
@@ -204,7 +203,7 @@ namespace RENTEVIA.UI.ViewModels
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnPlatformListChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnRoomListChanged(object sender, NotifyCollectionChangedEventArgs e)
         {  
             // 重新检测数据。
             if (roomList.Count == 0 || roomList.Count == 1)
@@ -230,7 +229,7 @@ namespace RENTEVIA.UI.ViewModels
         /// <summary>
         /// 初始化直播间列表。
         /// </summary>
-        private void InitPlatFormList()
+        private void InitRoomList()
         {
             var roomConfigs = roomProvider.Config.RoomsConfig;
             if (roomConfigs != null)
