@@ -44,7 +44,7 @@ namespace RENTEVIA.UI.ViewModels
             // At most one room: any existing room disables the add button.
             RoomNotFull = roomList.Count >= 1 ? false : true;
             // Never detached, so the shared collection keeps every instance alive.
-            roomList.CollectionChanged += new NotifyCollectionChangedEventHandler(OnRoomListCollectionChanged);
+            roomList.CollectionChanged += OnRoomListCollectionChanged;
 
             this.messageBus.Subscre<AuthorityUpdate>((_) => OnAutUpdate(_), 9999);
             this.AddRoom = new CalabashCommand(OnAddRoom);

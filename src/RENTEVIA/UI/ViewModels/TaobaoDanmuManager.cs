@@ -49,7 +49,7 @@ namespace RENTEVIA.UI.ViewModels
                 RoomNotFull = roomList.Count >= 1 ? false : true;
             // The handler is never detached, so the shared collection keeps this instance alive
             // after the view is gone.
-            roomList.CollectionChanged += new NotifyCollectionChangedEventHandler(OnRoomListCollectionChanged);
+            roomList.CollectionChanged += OnRoomListCollectionChanged;
 
             // The paid-feature flag is kept current from the bus rather than re-read on every
             // click.
@@ -228,19 +228,19 @@ namespace RENTEVIA.UI.ViewModels
 
 
         private Window popup;
-        private void OnTaokoulingMouseEnterHandler(object sender)
+        private void OnTaokoulingMouseEnterHandler(object parameter)
         {
             // The command parameter must be MouseEventArgs whose Source is a StackPanel; anything
             // else throws here.
-            var grid = ((sender as global::System.Windows.Input.MouseEventArgs).Source as global::System.Windows.Controls.StackPanel);
+            var panel = (parameter as MouseEventArgs).Source as System.Windows.Controls.StackPanel;
 
-            var parentWindow = Window.GetWindow(grid);
+            var parentWindow = Window.GetWindow(panel);
 
-            var relPos = grid.TransformToAncestor(parentWindow).Transform(new System.Windows.Point(0, 0));
+            var relPos = panel.TransformToAncestor(parentWindow).Transform(new Point(0, 0));
             // The popup sits 20 px left of the panel and 5 px below it, in screen units from the
             // window origin; a window at Left 100 with the panel at X 50 puts it at 130.
             var posX = parentWindow.Left + relPos.X - 20;
-            var posY = parentWindow.Top + relPos.Y + grid.ActualHeight + 5;
+            var posY = parentWindow.Top + relPos.Y + panel.ActualHeight + 5;
 
             if (popup == null)
             {
@@ -252,13 +252,13 @@ namespace RENTEVIA.UI.ViewModels
             {
                 // Bound to this view model so the popup shows the same login state.
                 popup.DataContext = this;
-                popup.Owner = global::System.Windows.Application.Current.MainWindow;
+                popup.Owner = Application.Current.MainWindow;
                 popup.Left = posX;
                 popup.Top = posY;
                 popup.Show();
             }
         }
-        private void OnTaokoulingMouseLeaveHandler(object sender)
+        private void OnTaokoulingMouseLeaveHandler(object parameter)
         {
             if (popup != null)
             {
