@@ -48,7 +48,7 @@ namespace RENTEVIA.UI.ViewModels
         /// Starts as an empty message so the field is never null before the first stream-code
         /// message arrives.
         /// </summary>
-        private TaobaoStreamLiveCode tempStreamCode = new TaobaoStreamLiveCode();
+        private TaobaoStreamLiveCode latestStreamCode = new TaobaoStreamLiveCode();
 
         public TaobaoStreamCode(IVipService vipService, IReportService reportService, IMessageBus messageBus,
             IMessageBoxHelper messageBoxHelper, IImageConvertService imageConvertService,
@@ -86,14 +86,14 @@ namespace RENTEVIA.UI.ViewModels
             FinalVisibility = Visibility.Collapsed;
         }
 
-        private void OnStreamCode(TaobaoStreamLiveCode s)
+        private void OnStreamCode(TaobaoStreamLiveCode streamCode)
         {
             // Stored even when the values are unchanged, so the field always holds the latest
             // message.
-            tempStreamCode = s;
+            latestStreamCode = streamCode;
             // A repeat of the code and address already shown does no work: no UI update, no
             // report, no republish and no prompt.
-            if (s.LiveCode == LiveCode && s.LiveUrl == LiveUrl)
+            if (streamCode.LiveCode == LiveCode && streamCode.LiveUrl == LiveUrl)
             {
                 return;
             }
@@ -103,10 +103,10 @@ namespace RENTEVIA.UI.ViewModels
             Application.Current.Dispatcher.Invoke(delegate
             {
                 // Guide and result panels are mutually exclusive and follow IsSuccess.
-                GuideVisibility = s.IsSuccess ? Visibility.Collapsed : Visibility.Visible;
-                FinalVisibility = s.IsSuccess ? Visibility.Visible : Visibility.Collapsed;
-                LiveCode = s.LiveCode;
-                LiveUrl = s.LiveUrl;
+                GuideVisibility = streamCode.IsSuccess ? Visibility.Collapsed : Visibility.Visible;
+                FinalVisibility = streamCode.IsSuccess ? Visibility.Visible : Visibility.Collapsed;
+                LiveCode = streamCode.LiveCode;
+                LiveUrl = streamCode.LiveUrl;
             });
 
             // Reported and republished only after Invoke returns, so the published message carries
@@ -120,7 +120,7 @@ namespace RENTEVIA.UI.ViewModels
 
             // Treated as a failed fetch when the code lacks "auth_key" or contains the given
             // marker; assumes LiveCode is not null.
-            if (!s.LiveCode.Contains("auth_key") || s.LiveCode.Contains("alibaba88888"))
+            if (!streamCode.LiveCode.Contains("auth_key") || streamCode.LiveCode.Contains("alibaba88888"))
             {
                 // The prompt is queued on a worker so this handler continues without waiting for
                 // the modal box; the box itself still runs on the UI thread.
